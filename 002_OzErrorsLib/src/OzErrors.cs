@@ -181,9 +181,45 @@ namespace OzErrorsLib
        [EnumDescription("Illegal Message list")]
         PROT_ILLEGAL_MSG_LIST,
        [EnumDescription("Send Message Failure")]
-        PROT_SEND_FAILED
+        PROT_SEND_FAILED,
        ////////////////////////////////////
        //   END  ProtoLib.dll  Error codes
        ///////////////////////////////////
+
+        // Names the other parts use for the codes above. Each has the value, and so the
+        // description, of the code it stands for.
+        FILE_NOT_FOUND = FILE_MISSING,
+        ERR_FILE_NOT_FOUND = FILE_MISSING,
+        FILE_DOES_NOT_EXIST = FILE_MISSING,
+        NOT_LOADED = FILE_MISSING,
+        ERR_CANNOT_OPEN_SESSIONFILE = FILE_WRITE_FAILED,
+        FILE_READ_WRITE = FILE_WRITE_FAILED,
+        FILE_CONTENTS = FILE_READ_FAILED,
+        XML_ERROR = FILE_READ_FAILED,
+        ERR_SESSIONFILE_CORRUPTED = FILE_READ_FAILED,
+        NOT_FOUND = CAN_DEV_MISSING,
+        COMMBUS_CANERR = CAN_INIT_FAILED,
+        COMMBUS_SENDERR = CAN_SEND_FAILED,
+        COMMBUS_MSGQ = CAN_RECV_Q_EMPTY,
+        RX_NO_DATA = CAN_RECV_Q_EMPTY,
+        RX_NO_COMPLETE_MESSAGE = CAN_RECV_Q_EMPTY,
+        COMMBUS_NOTIMP = BUS_NULL,
+        BUS_NOT_DEFINED = BUS_NULL,
+        SESSION_DUPLICATE = BUS_IN_USE,
+        BUS_NAME_IN_USE = BUS_IN_USE,
+        ALREADY_EXISTS = BUS_IN_USE,
+        BUS_FULL = BUS_MAX_CLIENTS,
+        NO_SID_OR_TID = BUS_ILLEGAL_ID,
+        PROTOCOL_ALREADY_CONFIGURED = PROT_PREV_DEF,
+        PROTOCOL_IN_USE = PROT_PREV_DEF,
+        COMMBUS_NOPROT = PROT_NOT_DEF,
+        PROTOCOL_ID_UNKNOWN = PROT_NOT_DEF,
+        PROTOCOL_CLASS_NOT_DEFINED = PROT_NOT_DEF,
+        PARAM_INVALID = PROT_NOT_DEF,
+        PARAM_EMPTY = PROT_MSG_EMPTY,
+        MSGTYPE_UNSUPPORTED = PROT_ILLEGAL_MSG_TYPE,
+        PARAM_MISSING = PROT_ILLEGAL_MSG_LIST,
+        HM_LIB_NO_VALID_MSG = PROT_ILLEGAL_MSG_LIST,
+        COMMBUS_SENDFAIL = PROT_SEND_FAILED
     }
 }

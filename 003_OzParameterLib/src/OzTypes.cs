@@ -42,7 +42,10 @@ namespace OzParameterLib
         [EnumExtensions.EnumDescription("FAIL - incorrect data CRC")]
         BAD_CRC,
         [EnumExtensions.EnumDescription("FAIL - invalid password")]
-        BAD_PW
+        BAD_PW,
+
+        // The config window's name for SUCCESS.
+        OK = SUCCESS
     }
 
     public enum OzDataTypes
@@ -64,7 +67,29 @@ namespace OzParameterLib
         [EnumExtensions.EnumDescription("F32")]
         F32,
         [EnumExtensions.EnumDescription("Fault Bit")]
-        FLT
+        FLT,
+        [EnumExtensions.EnumDescription("U8 R3")]
+        UINT8R3,
+        [EnumExtensions.EnumDescription("S8 R3")]
+        INT8R3,
+        [EnumExtensions.EnumDescription("Enum16")]
+        ENUM16,
+        [EnumExtensions.EnumDescription("String")]
+        STR,
+
+        // The names the config window and the protocol profiles use for the types above.
+        UINT16 = U16,
+        INT32 = S32,
+        UINT8R0 = U8,
+        INT8R0 = S8,
+        FLOAT32 = F32,
+        U = U16,
+        I = U32,
+        L = U32,
+        S = S16,
+        SI = S32,
+        SL = S32,
+        D = F32
     }
     public enum OzParamFaultStatus
     {
@@ -73,7 +98,18 @@ namespace OzParameterLib
         [EnumExtensions.EnumDescription("Warning threshold exceeded")]
         WARNING,
         [EnumExtensions.EnumDescription("Fault threshold exceeded")]
-        FAULT
+        FAULT,
+
+        // The names the protocols and the dashboard use for the states above.
+        GOOD = NONE,
+        INACTIVE = NONE,
+        FAULT_INACTIVE = NONE,
+        FAULT_CLEARED = NONE,
+        OZ_FAULT_NOT_CONNECTED = NONE,
+        ERROR = FAULT,
+        FAULTED = FAULT,
+        FAULT_ACTIVE = FAULT,
+        ALERT = FAULT
     }
 
     public class OzTypes
