@@ -571,9 +571,9 @@ namespace SeldaNia
                                 OzProtocolMessage tmpMsg = new OzProtocolMessage();
                                 tmpMsg.MessageType = OzProtocolMessageTypes.CONFIG;
                                 OzParamConfig tmp = tmpParam;
-                                // Every request is sent with the CONFIG_INT32 type, together with
+                                // Every request is sent with the config read type, together with
                                 // the current password.
-                                tmp.Type = OzParameterTypes.CONFIG_INT32 | OzParameterTypes.REQUEST;
+                                tmp.Type = OzParameterTypes.CFG_RD;
                                 tmp.Password = GetPassword();
                                 tmpMsg.Parameters.Add(tmp);
                                 myRequestDelegate(this, new MessageEventArgs(TargetName, tmpMsg));
@@ -631,7 +631,7 @@ namespace SeldaNia
                                 OzProtocolMessage tmpMsg = new OzProtocolMessage();
                                 tmpMsg.MessageType = OzProtocolMessageTypes.CONFIG;
                                 OzParamConfig tmp = tmpParam;
-                                tmp.Type = OzParameterTypes.CONFIG_INT32 | OzParameterTypes.SET;
+                                tmp.Type = OzParameterTypes.CFG_WR;
                                 tmp.Password = GetPassword();
                                 tmpMsg.Parameters.Add(tmp);
                                 myRequestDelegate(this, new MessageEventArgs(TargetName, tmpMsg));
@@ -670,7 +670,7 @@ namespace SeldaNia
           
             // PID -1 marks a command that is not bound to any parameter.
             tmp = new OzParamConfig(-1);
-            tmp.Type = OzParameterTypes.CONFIG_INT32 | OzParameterTypes.RESET;
+            tmp.Type = OzParameterTypes.CFG_RESET;
             tmp.Password = GetPassword();
             tmpMsg.Parameters.Add(tmp);
             clsGlobal.g_DebugLog.WriteLine(TargetName + " config reset requested.");
@@ -691,7 +691,7 @@ namespace SeldaNia
             OzParamConfig tmp;
           
             tmp = new OzParamConfig(-1);
-            tmp.Type = OzParameterTypes.CONFIG_INT32 | OzParameterTypes.RELOAD;
+            tmp.Type = OzParameterTypes.CFG_RELOAD;
             tmp.Password = GetPassword();
             tmpMsg.Parameters.Add(tmp);      
             clsGlobal.g_DebugLog.WriteLine(TargetName + " config reload requested.");

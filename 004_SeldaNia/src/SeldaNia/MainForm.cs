@@ -607,7 +607,7 @@ namespace SeldaNia
             tbsConnect.Enabled = false;
             isLoadingSession = false;
 
-            myExecPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            myExecPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             myExecPath = myExecPath.Replace("file:\\", "");
         }
 
@@ -1911,7 +1911,7 @@ namespace SeldaNia
         #region Command Events
 
         /// <summary>
-        /// Sends a BUTTON command named "Emergency Stop" with value "0" to the target at this
+        /// Sends a Run Mode (on/off) command named "Emergency Stop" with value "0" to the target at this
         /// index. It goes through SendEvent, which finds the target again by name.
         /// </summary>
         private void EmergencyStop(int index)
@@ -1920,7 +1920,7 @@ namespace SeldaNia
 
             msg.MessageType = OzProtocolMessageTypes.COMMAND;
             OzParamControl tmpParm = new OzParamControl(-1);
-            tmpParm.Type = OzParameterTypes.BUTTON;
+            tmpParm.Type = OzParameterTypes.CMD_CONTROLS_ON_OFF;
             tmpParm.Value = "0";
             tmpParm.Name = "Emergency Stop";
 

@@ -2,7 +2,6 @@ using System;
 using System.Xml; //XmlNode
 using System.Collections.Generic; //List
 using System.Linq; //Contains
-using OzErrors;
 using OzCanDriverLib;
 using OzParameterLib;
 
@@ -282,9 +281,9 @@ namespace SelsaLin
                 data += (msgd & ((ulong)1 << i));
             }
 
-            // Faults are PRIMARY-flagged types below CONFIGURATION. A set bit means cleared for
-            // fields starting below bit 32 that are not strings, and active otherwise.
-            if ((pDef.type & OzParameterTypes.PRIMARY) == OzParameterTypes.PRIMARY && (pDef.type < OzParameterTypes.CONFIGURATION))
+            // Faults are the 0x1xx codes. A set bit means cleared for fields starting below bit 32
+            // that are not strings, and active otherwise.
+            if ((pDef.type & OzParameterTypes.FAULT) == OzParameterTypes.FAULT && (pDef.type < OzParameterTypes.MEAS))
             {
                 OzParamFault fprm = new OzParamFault(protParm.PID);
 
@@ -308,10 +307,10 @@ namespace SelsaLin
 
                 ret = fprm;
             }
-            else if (((pDef.type >= OzParameterTypes.WRITE) && (pDef.type < OzParameterTypes.CONFIGURATION)) || ((pDef.type & OzParameterTypes.HISTORY) == OzParameterTypes.HISTORY) || ((pDef.type & OzParameterTypes.RESPONSE) == OzParameterTypes.RESPONSE))
+            else if ((pDef.type >= OzParameterTypes.STATE) && (pDef.type < OzParameterTypes.CMD))
             {
-                // Monitor values cover write-range types below CONFIGURATION, plus any type
-                // carrying the HISTORY or RESPONSE flag.
+                // Monitor values cover the other codes below the commands: the states (0x0xx) and
+                // the measurements (0x2xx).
                 OzParamMonitor mprm = new OzParamMonitor(protParm.PID);
 
                 mprm.Type = pDef.type;
@@ -347,7 +346,7 @@ namespace SelsaLin
 
                 ret = mprm;
             }
-            else if ((pDef.type == OzParameterTypes.SECURE) || (pDef.type == OzParameterTypes.ADMIN))
+            else if ((pDef.type == OzParameterTypes.MEM) || (pDef.type == OzParameterTypes.CFG))
             {
                 // Config replies ignore startbit and length and use fixed byte offsets: PID in
                 // bytes 0-1, value in bytes 2-5 little-endian, status in byte 6. This needs at
@@ -378,11 +377,11 @@ namespace SelsaLin
             // instead of throwing. Types matching neither branch also give 0.
             try
             {
-                if ((pDef.type & OzParameterTypes.CMDPARM) == OzParameterTypes.CMDPARM)
+                if ((pDef.type & OzParameterTypes.CMD) == OzParameterTypes.CMD)
                 {
                     msgData = PutData(pDef, (OzParamControl)parm);
                 }
-                else if (((pDef.type & OzParameterTypes.SECURE) == OzParameterTypes.SECURE) || ((pDef.type & OzParameterTypes.ADMIN) == OzParameterTypes.ADMIN))
+                else if (((pDef.type & OzParameterTypes.MEM) == OzParameterTypes.MEM) || ((pDef.type & OzParameterTypes.CFG) == OzParameterTypes.CFG))
                 {
                     msgData = PutData(pDef, (OzParamConfig)parm);
                 }

@@ -29,8 +29,9 @@ namespace SelsaLin
         }
 
         /// <summary>
-        /// A relative name that is not found is looked up again next to the executing assembly.
-        /// CodeBase is a URI, so its prefix is stripped from the result.
+        /// A relative name that is not found is looked up again next to the executing assembly,
+        /// whose Location is a plain path on every platform (CodeBase is a URI and kept a "file:"
+        /// prefix under Mono).
         /// </summary>
         private Errors ReadFile(string fileName)
         {
@@ -39,7 +40,7 @@ namespace SelsaLin
 
             if (!File.Exists(fileName))
             {
-                execPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                execPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 fileName = execPath + @"\" + fileName;
                 fileName = fileName.Replace("file:\\", "");
 
@@ -213,8 +214,8 @@ namespace SelsaLin
                         
                         //if this is a status/fault message, we may only want to
                         //grab the alert messages if they exist.
-                        if ((newParam.Type & OzParameterTypes.ALERTS_CLASS) == OzParameterTypes.ALERTS_CLASS &&
-                            newParam.Type < OzParameterTypes.ALERTS_CLASS_END)
+                        if ((newParam.Type & OzParameterTypes.FAULT) == OzParameterTypes.FAULT &&
+                            newParam.Type < OzParameterTypes.MEAS)
                         {
                             bool found = false;
 

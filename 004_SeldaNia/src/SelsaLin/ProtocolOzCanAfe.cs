@@ -239,6 +239,14 @@ namespace SelsaLin
                     {
                         msg.MessageType = OzCanMessage.GetMessageType(header.msgType, header.msgId);
                         UnpackData(ref msg, rawMsg);
+                        // As in ProtocolOzCan, the frame came from the target to this unit, and
+                        // every value it carried is tagged with the target's id for routing.
+                        msg.SourceId = (uint)myTargetId;
+                        msg.TargetId = (uint)mySourceId;
+                        foreach (OzParameter parm in msg.Parameters)
+                        {
+                            parm.DestinationId = myTargetId;
+                        }
                         result = true;
                     }
                     else
@@ -357,7 +365,7 @@ namespace SelsaLin
                     msg.Parameters.Add(monitor);
                     count++;
                 }
-                else if (parm.Type == OzParameterTypes.MODE)
+                else if (parm.Type == OzParameterTypes.STATE_CONTROL_LOOP)
                 {
                     OzParamMonitor monitor = (OzParamMonitor)parm;
                     // Any mode other than 0 is shown as the current regulator.
@@ -372,7 +380,7 @@ namespace SelsaLin
                     msg.Parameters.Add(monitor);
                     count++;
                 }
-                else if (parm.Type == OzParameterTypes.PWR_STATE)
+                else if (parm.Type == OzParameterTypes.STATE_AFE_CHARGE_CONTACT)
                 {
                     OzParamMonitor monitor = (OzParamMonitor)parm;
                     if (pwrStage == 0)
@@ -386,7 +394,7 @@ namespace SelsaLin
                     msg.Parameters.Add(monitor);
                     count++;
                 }
-                else if (parm.Type == OzParameterTypes.GRID)
+                else if (parm.Type == OzParameterTypes.STATE_AFE_GRID_CONTACT)
                 {
                     OzParamMonitor monitor = (OzParamMonitor)parm;
                     if (grid == 0)
@@ -971,7 +979,7 @@ namespace SelsaLin
                     msg.Parameters.Add(Monitor);
                     i++;
                 }
-                else if (parm.Type == OzParameterTypes.LOCKSTATE)
+                else if (parm.Type == OzParameterTypes.STATE_AFE_PLL_LOCK)
                 {
                     OzParamMonitor Monitor = (OzParamMonitor)parm;
                     // LOCKSTATE is read from bit 1 of byte 2 and PHASEGUARD from bit 0, which is
@@ -988,7 +996,7 @@ namespace SelsaLin
                     msg.Parameters.Add(Monitor);
                     i++;
                 }
-                else if (parm.Type == OzParameterTypes.PHASEGUARD)
+                else if (parm.Type == OzParameterTypes.STATE_AFE_AB_PHASE_LEAD)
                 {
                     OzParamMonitor Monitor = (OzParamMonitor)parm;
                     if (lock_state == 0)
@@ -1031,15 +1039,19 @@ namespace SelsaLin
             parm.NewValue    = value;
             parm.Status      = (OzConfigStatus)status;
             OzCanMessage.IdHeader header = OzCanMessage.DecodeId(rawMsg.id);
-            // Reply message id 2 marks an integer value and 3 a float value. Any other id leaves
-            // the Type that the OzParamConfig constructor assigned.
+            // Reply message id 2 is a read response. Config and version registers are read with
+            // the same frame, so it is typed as a memory read response: it reaches the config
+            // window when the PID is one of its parameters, and the dashboard's version table in
+            // any case. Id 3 is a write response (also the answer to reset and reload), for the
+            // config window only. Any other id leaves the Type that the OzParamConfig constructor
+            // assigned.
             if (header.msgId == 0x02)
             {
-                parm.Type = OzParameterTypes.CONFIG_INT;
+                parm.Type = OzParameterTypes.MEM_RD_RESP;
             }
             else if (header.msgId == 0x03)
             {
-                parm.Type = OzParameterTypes.CONFIG_FLOAT;
+                parm.Type = OzParameterTypes.CFG_WR_RESP;
             }
             msg.Parameters.Add(parm);
         }
@@ -1091,7 +1103,7 @@ namespace SelsaLin
             Errors err = new Errors();
             CanDriverMessage rawMsg = new CanDriverMessage();
             rawMsg.data = new byte[8];
-            rawMsg.msgIdFormat = OzCanIdFormat.STD;            
+            rawMsg.msgIdFormat = OzCanIdFormat.EXT;            
             OzCanMessage.IdHeader header = new OzCanMessage.IdHeader();
             header.destGroupId = this.targetGroupId;
             header.destModuleId = this.targetModuleId;
@@ -1144,7 +1156,7 @@ namespace SelsaLin
             OzParamConfig parm  = (OzParamConfig)msg.Parameters[0];
             CanDriverMessage rawMsg = new CanDriverMessage();
             rawMsg.data = new byte[8];
-            rawMsg.msgIdFormat = OzCanIdFormat.STD;            
+            rawMsg.msgIdFormat = OzCanIdFormat.EXT;            
             OzCanMessage.IdHeader header = new OzCanMessage.IdHeader();
             header.destGroupId   = this.targetGroupId;
             header.destModuleId  = this.targetModuleId;
@@ -1154,7 +1166,7 @@ namespace SelsaLin
             header.priority = OzCanMessage.IdPriority.NORMAL;
             // Password check uses message id 0 and a 4-byte frame: PID low and high byte, then
             // password low and high byte. Only the low 16 bits of each are sent.
-            if (parm.Type == OzParameterTypes.PWD_CHK)
+            if (parm.Type == OzParameterTypes.CFG_RD)
             {
                 header.msgId = 0;
                 rawMsg.length = 4;
@@ -1176,7 +1188,7 @@ namespace SelsaLin
                 rawMsg.data[6] = (byte)(parm.Password & 0xFF);
                 rawMsg.data[7] = (byte)(parm.Password >> 8);
             }
-            else if (parm.Type == OzParameterTypes.CONFIG_SAVE)
+            else if (parm.Type == OzParameterTypes.CFG_RESET)
             {
                 // Save sends only the 16-bit password, low byte first.
                 header.msgId = 4;
@@ -1184,7 +1196,7 @@ namespace SelsaLin
                 rawMsg.data[0] = (byte)(parm.Password & 0xFF);
                 rawMsg.data[1] = (byte)(parm.Password >> 8);
             }
-            else if (parm.Type == OzParameterTypes.CONFIG_RELOAD)
+            else if (parm.Type == OzParameterTypes.CFG_RELOAD)
             {
                 // Reload carries no data bytes and only the message id selects the action.
                 header.msgId = 5;
@@ -1216,7 +1228,7 @@ namespace SelsaLin
             OzParamConfig parm  = (OzParamConfig)msg.Parameters[0];
             CanDriverMessage rawMsg = new CanDriverMessage();
             rawMsg.data = new byte[8];
-            rawMsg.msgIdFormat = OzCanIdFormat.STD;
+            rawMsg.msgIdFormat = OzCanIdFormat.EXT;
             OzCanMessage.IdHeader header = new OzCanMessage.IdHeader();
             header.destGroupId = this.targetGroupId;
             header.destModuleId = this.targetModuleId;
@@ -1227,7 +1239,7 @@ namespace SelsaLin
             // reload are not accepted here.
             header.msgType = OzCanMessage.IdType.CONFIG;
             header.priority = OzCanMessage.IdPriority.NORMAL;
-            if (parm.Type == OzParameterTypes.PWD_CHK)
+            if (parm.Type == OzParameterTypes.MEM_RD)
             {
                 header.msgId = 0;
                 rawMsg.length = 4;
@@ -1269,7 +1281,7 @@ namespace SelsaLin
         private Errors PackData(OzParamControl parm, ref CanDriverMessage msg)
         {
             Errors err = new Errors();
-            if (parm.Type == OzParameterTypes.ON_OFF)
+            if (parm.Type == OzParameterTypes.CMD_CONTROLS_ON_OFF)
             {
                 msg.id = (uint)CmdMessageIds.ON_OFF;
                 msg.length = 1;
@@ -1283,7 +1295,7 @@ namespace SelsaLin
                 msg.length = 1;
                 msg.data[0] = (byte)parm.SelectedIndex;
             }
-            else if (parm.Type == OzParameterTypes.SP_VOLT)
+            else if (parm.Type == OzParameterTypes.CMD_AFE_DC_VOLT)
             {
                 msg.id = (uint)CmdMessageIds.VOLT_SET;
                 msg.length = 2;
@@ -1293,7 +1305,7 @@ namespace SelsaLin
                 msg.data[1] = (byte)(uint.Parse(parm.Value) >> 8);
                 msg.data[0] = (byte)(uint.Parse(parm.Value) & 0x0FF);
             }
-            else if (parm.Type == OzParameterTypes.SP_CURR_RE)
+            else if (parm.Type == OzParameterTypes.CMD_AFE_REAL_CURR)
             {
                 msg.id = (uint)CmdMessageIds.CURR_SET;
                 msg.length = 4;
@@ -1304,7 +1316,7 @@ namespace SelsaLin
                 msg.data[1] = (byte)(int.Parse(parm.Value) >> 8);
                 msg.data[0] = (byte)(int.Parse(parm.Value) & 0x0FF);
             }
-            else if (parm.Type == OzParameterTypes.SP_CURR_IM)
+            else if (parm.Type == OzParameterTypes.CMD_AFE_REACTIVE_CURR)
             {
                 // The imaginary current setpoint goes into bytes 2-3 and the real setpoint into
                 // bytes 0-1 of the same 4-byte CURR_SET frame. This is why both can be packed
@@ -1314,7 +1326,7 @@ namespace SelsaLin
                 msg.data[3] = (byte)(int.Parse(parm.Value) >> 8);
                 msg.data[2] = (byte)(int.Parse(parm.Value) & 0x0FF);
             }
-            else if (parm.Type == OzParameterTypes.RESET)
+            else if (parm.Type == OzParameterTypes.CMD_RESET_FAULTS)
             {
                 msg.id = (uint)CmdMessageIds.FAULT_RES;
                 // Fault reset carries no payload. Only the message id is meaningful.

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using EnumExtensions;
 using OzParameterLib;
 using SelsaLin;
-using OzErrorLibrary;
 
 namespace SessionFileLib
 {

@@ -557,6 +557,9 @@ namespace SessionFileLib
                 if (n.LocalName == "CONTROL" || n.LocalName == "MONITOR") {
                     OzParamControl ctrl = new OzParamControl(nextpId++);  // N.B. try to maintian unique ids so that
                                                                             // we don't have problems with events.
+                    // SelectedIndex clamps to the current Values, so it is applied once VALUES
+                    // has been read, whatever the element order.
+                    int selIndex = 0;
 
                     foreach (XmlNode d in n.ChildNodes) {
                         if (d.LocalName == "TYPE") {
@@ -593,7 +596,7 @@ namespace SessionFileLib
                         }
 
                         if (d.LocalName == "SEL_INDEX") {
-                            ctrl.SelectedIndex = int.Parse(d.InnerText);
+                            selIndex = int.Parse(d.InnerText);
                         }
 
                         if (d.LocalName == "VALUES") {
@@ -624,6 +627,7 @@ namespace SessionFileLib
                         }
                     }
 
+                    ctrl.SelectedIndex = selIndex;
                     controls.Add(ctrl);
                 }
             }

@@ -477,7 +477,7 @@ namespace SeldaNia.Forms
             msg.MessageType = OzProtocolMessageTypes.COMMAND;
 
             OzParamControl rst = new OzParamControl(-1);
-            rst.Type = OzParameterTypes.OZ_PARAMETER_STSCTRL_SH_RESET_FAULTS;
+            rst.Type = OzParameterTypes.CMD_RESET_FAULTS;
             msg.Parameters.Add(rst);
 
             if (ControlButtonDelegate != null)
@@ -951,7 +951,7 @@ namespace SeldaNia.Forms
                     continue;
 
                 OzParamConfig val = new OzParamConfig(version.addr);
-                val.Type = OzParameterTypes.OZ_PARAMETER_MM_READ_REG_INT;
+                val.Type = OzParameterTypes.MEM_RD;
                 // A zero password marks this as a plain register read, per the note, so the reply
                 // is not taken as a write to a configuration parameter with the same id.
                 val.Password = 0;   //This way we ensure that no existing conf param with
