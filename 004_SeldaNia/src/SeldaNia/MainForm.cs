@@ -622,7 +622,9 @@ namespace SeldaNia
                 WindowState = FormWindowState.Maximized;
             }
 
-            Size = Settings.Default.ParentSize;
+            // The first start has no stored size (0, 0); Mono does not widen that to MinimumSize.
+            if (!Settings.Default.ParentSize.IsEmpty)
+                Size = Settings.Default.ParentSize;
             Location = Settings.Default.ParentLoc;
 
             if (mySessionFile != null)

@@ -40,8 +40,8 @@ namespace SeldaNia.Forms
         {
             
             // Each call builds a new form and keeps it in the static field, because the button
-            // handlers dispose it through that field. Disposing the form closes the modal dialog
-            // and makes ShowDialog return.
+            // handlers close it through that field. Closing the form ends the modal dialog
+            // and makes ShowDialog return (disposing it instead leaves Mono's owner disabled).
             myLoadBox = new LoadForm();
 
             if (saveFile == null)
@@ -152,6 +152,8 @@ namespace SeldaNia.Forms
             // 
             // cbDefault
             // 
+            // A list only: Mono's editable combo loses a choice made from its list by keyboard.
+            this.cbDefault.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbDefault.FormattingEnabled = true;
             this.cbDefault.Location = new System.Drawing.Point(4, 20);
             this.cbDefault.Name = "cbDefault";
@@ -259,7 +261,7 @@ namespace SeldaNia.Forms
         private void bCancel_Click(object sender, System.EventArgs e)
         {
             response = null;
-            myLoadBox.Dispose();
+            myLoadBox.Close();
         }
 
 
@@ -270,7 +272,7 @@ namespace SeldaNia.Forms
                 response = myLoadBox.txtBrowse.Text;
             else
                 response = null;
-            myLoadBox.Dispose();
+            myLoadBox.Close();
         }
 
         private void bDefault_Click(object sender, System.EventArgs e)
@@ -282,7 +284,7 @@ namespace SeldaNia.Forms
                 response = "";
             if (response.Length == 0)
                 response = null;
-            myLoadBox.Dispose();
+            myLoadBox.Close();
         }
 
         private void bBrowse_Click(object sender, System.EventArgs e)

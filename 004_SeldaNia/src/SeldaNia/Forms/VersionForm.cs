@@ -308,6 +308,6 @@ namespace SeldaNia.Forms
         /// <param name="sender">not used</param>
         /// <param name="e">not used</param>
         private void bOk_Click(object sender, EventArgs e)
-        { m_VersionForm.Dispose(); }
+        { m_VersionForm.Close(); }
     }
 }
