@@ -146,10 +146,11 @@ namespace SeldaNia.UserControls
         /// </summary>
         protected void SetEntry(Control entry)
         {
+            this.Controls.Add(entry);
             entry.Location = new Point(EntryX, EntryY);
             entry.Width = this.bAction.Visible ? EntryWidth : EntryWidthNoButton;
             entry.TabIndex = 1;
-            this.Controls.Add(entry);
+            entry.BringToFront();
         }
 
         /// <summary>

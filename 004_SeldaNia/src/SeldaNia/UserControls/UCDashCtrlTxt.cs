@@ -20,7 +20,6 @@ namespace SeldaNia.UserControls
         {
             this.nudValue = new System.Windows.Forms.NumericUpDown();
             this.nudValue.Name = "nudValue";
-            this.nudValue.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 
             int places = param.DecimalPlaces;
             if (places < 0)
