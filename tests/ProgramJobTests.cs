@@ -112,6 +112,60 @@ namespace SeldaNia.Tests
             ((Button)Get(row, "bAction")).PerformClick();
         }
 
+        /// <summary>
+        /// Opens a modal dialog, and while it is up, collects the text of its labels and closes it.
+        /// </summary>
+        public static List<string> ModalTexts(Action open)
+        {
+            List<string> texts = new List<string>();
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+            t.Interval = 300;
+            t.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                t.Stop();
+                Collect(dialog, texts);
+                dialog.Close();
+            };
+            t.Start();
+            open();
+            t.Dispose();
+            return texts;
+        }
+
+        private static void Collect(Control parent, List<string> texts)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                texts.Add(c.Text);
+                Collect(c, texts);
+            }
+        }
+
+        /// <summary>The config grid row of a PID, as the grid shows it (hex or decimal).</summary>
+        public DataGridViewRow ConfigRow(int pid, int target = 0)
+        {
+            DataGridView grid = (DataGridView)Get(Config(target), "dgvConfig");
+            return grid.Rows.Cast<DataGridViewRow>().First(r =>
+                r.Cells[0].Value.ToString() == pid.ToString() || r.Cells[0].Value.ToString().ToLower() == "0x" + pid.ToString("x"));
+        }
+
+        public string TargetValue(int pid)
+        {
+            DataGridViewColumn col = (DataGridViewColumn)Get(Config(), "dgColRealValue");
+            return Convert.ToString(ConfigRow(pid).Cells[col.Index].Value);
+        }
+
+        /// <summary>Types a new value into a config row, as the user ends the cell's edit.</summary>
+        public void EditConfig(int pid, string value)
+        {
+            DataGridViewRow row = ConfigRow(pid);
+            DataGridViewColumn col = (DataGridViewColumn)Get(Config(), "dgColNewValue");
+            row.Cells[col.Index].Value = value;
+            Call(Config(), "dgvConfig_CellEndEdit", null, new DataGridViewCellEventArgs(col.Index, row.Index));
+        }
+
         public string Status
         {
             get { return ((ToolStripStatusLabel)Get(Main, "stsConnect")).Text; }
@@ -186,6 +240,53 @@ namespace SeldaNia.Tests
                 ProgramRun.Click(run.Main, "tbsStopAll_Click");
                 Assert.True(ProgramRun.WaitFor(() => run.Monitor("System State").DataValue != "On"));
                 run.Send("DC Voltage Setpoint", 700);
+            }
+        }
+    
+        [Fact]
+        public void AnAlarmPaintsItsFaultTileAndResetFaultsClearsIt()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Connect();
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8004) != ""));
+                run.EditConfig(0x8004, "1");
+                RoundLabel tile = (RoundLabel)ProgramRun.Get(run.Fault(0), "lblFault");
+                Assert.True(ProgramRun.WaitFor(() => tile.BackColor == Color.Red));
+                Assert.Equal("Fault", run.Monitor("System State").DataValue);
+
+                ProgramRun.Click(run.Dash(), "bReset_Click");
+                Assert.True(ProgramRun.WaitFor(() => tile.BackColor == Color.Lime));
+            }
+        }
+
+        [Fact]
+        public void VersionInfoShowsTheRegistersReadFromTheDevice()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Connect();
+                Assert.True(ProgramRun.WaitFor(() => run.Dash().VersionData.Where(v => v.addr != -1).All(v => v.updated), 8000));
+                List<string> shown = ProgramRun.ModalTexts(() => ProgramRun.Click(run.Dash(), "bVers_Click"));
+                Assert.Contains("10234", shown);
+                Assert.Contains("2.7", shown);
+                Assert.DoesNotContain("n/a", shown);
+            }
+        }
+
+        [Fact]
+        public void ConfigReadsTheTargetAndWritesAValue()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Connect();
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
+                Assert.Equal("0.5", run.TargetValue(0x8001));
+
+                run.EditConfig(0x8002, "120");
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "120"));
+                run.EditConfig(0x8002, "100");
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
             }
         }
     }
