@@ -113,9 +113,10 @@ namespace SeldaNia.Tests
         }
 
         /// <summary>
-        /// Opens a modal dialog, and while it is up, collects the text of its labels and closes it.
+        /// Opens a modal dialog and, while it is up, collects the text of its controls, lets the
+        /// user's answer act on it (or closes it), and returns the texts.
         /// </summary>
-        public static List<string> ModalTexts(Action open)
+        public static List<string> Modal(Action open, Action<Form> answer = null)
         {
             List<string> texts = new List<string>();
             System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
@@ -126,12 +127,35 @@ namespace SeldaNia.Tests
                 if (dialog == null) return;
                 t.Stop();
                 Collect(dialog, texts);
-                dialog.Close();
+                if (answer != null) answer(dialog);
+                else dialog.Close();
             };
             t.Start();
             open();
             t.Dispose();
             return texts;
+        }
+
+        /// <summary>Types into the dialog's text box, if it has one, and presses a button.</summary>
+        public static Action<Form> Answer(string button, string text = null)
+        {
+            return dialog =>
+            {
+                List<Control> all = new List<Control>();
+                Flatten(dialog, all);
+                TextBox box = all.OfType<TextBox>().FirstOrDefault();
+                if (text != null) box.Text = text;
+                all.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+            };
+        }
+
+        private static void Flatten(Control parent, List<Control> all)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                all.Add(c);
+                Flatten(c, all);
+            }
         }
 
         private static void Collect(Control parent, List<string> texts)
@@ -267,7 +291,7 @@ namespace SeldaNia.Tests
             {
                 run.Connect();
                 Assert.True(ProgramRun.WaitFor(() => run.Dash().VersionData.Where(v => v.addr != -1).All(v => v.updated), 8000));
-                List<string> shown = ProgramRun.ModalTexts(() => ProgramRun.Click(run.Dash(), "bVers_Click"));
+                List<string> shown = ProgramRun.Modal(() => ProgramRun.Click(run.Dash(), "bVers_Click"));
                 Assert.Contains("10234", shown);
                 Assert.Contains("2.7", shown);
                 Assert.DoesNotContain("n/a", shown);
@@ -287,6 +311,81 @@ namespace SeldaNia.Tests
                 Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "120"));
                 run.EditConfig(0x8002, "100");
                 Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
+            }
+        }
+    
+        [Fact]
+        public void OzCanProtocolDecodesTheStatusAndSendsControlsAndConfigReads()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                UCComms tab = run.Comms.myTargets[0];
+                ((ComboBox)ProgramRun.Get(tab, "cbProtocol")).SelectedIndex = 1;
+                Assert.Equal(SelsaLin.OzProtocolTypes.OZ_CAN, tab.GetBus(tab.SelectedBusIndex).Clients[tab.SelProtocolIndex].ProtocolType);
+                run.Connect();
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
+                run.Send("Run", 1);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("Grid Contactor").DataValue == "Closed"));
+                run.Send("Run", 0);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("Grid Contactor").DataValue == "Open"));
+            }
+        }
+
+        [Fact]
+        public void MonitorMenuChangesDecimalPlacesMaximumAndName()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                UCDashMonitor mon = run.Monitor("Line Volt AB");
+                ProgramRun.Modal(() => ProgramRun.Call(mon, "cxAdjName_Click", null, EventArgs.Empty), ProgramRun.Answer("OK", "Vab"));
+                Assert.Equal("Vab", mon.DataName);
+                ProgramRun.Modal(() => ProgramRun.Call(mon, "cxAdjMax_Click", null, EventArgs.Empty), ProgramRun.Answer("OK", "800"));
+                Assert.Equal(800f, mon.MaxValue);
+                ProgramRun.Modal(() => ProgramRun.Call(mon, "cxAdjDec_Click", new ToolStripMenuItem("Other"), EventArgs.Empty), ProgramRun.Answer("OK", "2"));
+                Assert.Equal(2, mon.DecimalPlaces);
+                ProgramRun.Modal(() => ProgramRun.Call(mon, "cxAdjName_Click", null, EventArgs.Empty), ProgramRun.Answer("Cancel"));
+                Assert.Equal("Vab", mon.DataName);
+            }
+        }
+
+        [Fact]
+        public void WindowHelpAndDebugLogMenus()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                ProgramRun.Click(run.Main, "mnuWindowCascade_Click");
+                ProgramRun.Click(run.Main, "mnuWindowTileVertical_Click");
+                List<string> about = ProgramRun.Modal(() => ProgramRun.Click(run.Main, "mnuHelpAbout_Click"));
+                Assert.Contains(about, t => t.StartsWith("Version "));
+
+                ProgramRun.Call(run.Main, "ProcessDialogKey", Keys.F12);
+                ProgramRun.Pump(400);
+                Assert.True(clsGlobal.g_DebugLog.Visible);
+                Assert.Contains("Open Session from afe_default.ses", ((TextBox)ProgramRun.Get(clsGlobal.g_DebugLog, "txtLog")).Text);
+                clsGlobal.g_DebugLog.Close();
+                Assert.False(clsGlobal.g_DebugLog.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void SavedSessionOpensAgainWithTargetsRowsConfigAndWindows()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job_session.ses");
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.ShowDash();
+                run.Dash().Location = new Point(200, 30);
+                ((TextBox)ProgramRun.Get(run.Config(), "txtPw")).Text = "12";
+                ProgramRun.Modal(() => ProgramRun.Call(run.Main, "SaveSession", file), ProgramRun.Answer("Yes"));
+
+                ProgramRun.Call(run.Main, "OpenSession", file);
+                ProgramRun.Pump(300);
+                Assert.Equal("AFE 1", Assert.Single(run.Comms.myTargets).TargetName);
+                Assert.Equal(17, ((List<UCDashMonitor>)ProgramRun.Get(run.Dash(), "myMonitors")).Count);
+                Assert.Equal(new Point(200, 30), run.Dash().Location);
+                Assert.True(run.Dash().Visible);
+                Assert.Equal(0x12u, run.Config().Password);
+                Assert.Equal("100", Convert.ToString(run.ConfigRow(0x8002).Cells[((DataGridViewColumn)ProgramRun.Get(run.Config(), "dgColDefault")).Index].Value));
             }
         }
     }
