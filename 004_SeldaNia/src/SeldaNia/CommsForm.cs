@@ -599,7 +599,7 @@ namespace SeldaNia
                 this.Update();
 
                 // The bus object itself is handed to the worker; the completion handler finds the
-                // owning control by comparing bus Ids.
+                // owning control by the protocol in the bus's client list.
                 worker.RunWorkerAsync(bus);
 
             }
@@ -714,9 +714,9 @@ namespace SeldaNia
                 {
                     for (int i = 0; i < myTargets[ucc].BusCount; i++)
                     {
-                        // There is no break, so if several controls share the bus Id the last
-                        // match wins.
-                        if (myTargets[ucc].GetBus(i).Id == bus.Id)
+                        // GetBus returns a new bus with a new Id on every call, so the control is
+                        // found by the protocol object it handed to ConnectBus instead.
+                        if (myTargets[ucc].GetBusses()[i].Clients.Contains(bus.Clients[0]))
                         {
                             uc = myTargets[ucc];
                         }
