@@ -1453,6 +1453,7 @@ namespace SeldaNia
                 if (fileName == null)
                 {// no file to load
                     clsGlobal.g_DebugLog.WriteLine("MainForm.OpenSession: LoadForm returned null.");
+                    isLoadingSession = false;
                     return;
                 }
             }            
@@ -1460,6 +1461,7 @@ namespace SeldaNia
             if (!System.IO.File.Exists(fileName))
             {
                 clsGlobal.g_DebugLog.WriteLine("MainForm.OpenSession: " + fileName + " does not exist.");
+                isLoadingSession = false;
                 return;
             }
 
@@ -1484,7 +1486,7 @@ namespace SeldaNia
             {
                 clsGlobal.g_DebugLog.WriteLine("MainForm.OpenSession: " + err);
                 MessageBox.Show(err.ToString(), "Main.OpenSession Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-
+                isLoadingSession = false;
                 return;
             }           
 
