@@ -2352,12 +2352,14 @@ namespace SeldaNia
 
             Errors[] errs = clsGlobal.g_CommsManager.CloseAllBusses();
             bool closefailed = false;
+            string errText = "";
 
             foreach (Errors err in errs)
             {
                 if (err.ErrExists)
                 {
                     closefailed = true;
+                    errText += err.ToString() + "\n";
                     clsGlobal.g_DebugLog.WriteLine(err.ToString());
                 }
             }
@@ -2365,7 +2367,7 @@ namespace SeldaNia
             if (closefailed)
             {
                 clsGlobal.g_DebugLog.WriteLine("Error disconnecting");
-                MessageBox.Show(errs.ToString(), "Disconnect Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(errText, "Disconnect Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 SetConnectionStatus(OzCommmsStatus.ERROR);
             }
             else
