@@ -1045,6 +1045,7 @@ namespace SeldaNia
                 }
             }
 
+            tbsStop.DropDownItems.RemoveAt(index + 1);
             myTargets.RemoveAt(index);
         }
 
