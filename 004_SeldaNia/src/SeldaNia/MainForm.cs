@@ -2169,12 +2169,14 @@ namespace SeldaNia
                     stsConnect.Image = Resources.solid_red_circle;
                     tbsConnect.Enabled = true;
                     tbsDiscon.Enabled = false;
+                    mnuConDis.Enabled = false;
                     break;
 
                 case OzCommmsStatus.CONNECTED:
                     stsConnect.Image = Resources.solid_green_circle;
                     tbsConnect.Enabled = false;
                     tbsDiscon.Enabled = true;
+                    mnuConDis.Enabled = true;
                     break;
 
                 default:
