@@ -1948,7 +1948,7 @@ namespace SeldaNia
             string tpName = tp.Text;
             int tpIndex = (int)tp.Tag;
 
-            if (myTargets == null || tpIndex > myTargets.Count)            
+            if (myTargets == null || tpIndex >= myTargets.Count)            
             {
                 return;
             }            
@@ -1956,50 +1956,56 @@ namespace SeldaNia
             string oldName = myTargets[tpIndex].name;
 
             myTargets[tpIndex].name = tpName;
-            // Replacing the whole old name inside itself yields tpName.
-            myTargets[tpIndex].dash.TargetName = oldName.Replace(oldName, tpName);
-            myTargets[tpIndex].config.TargetName = oldName.Replace(oldName, tpName);
+            myTargets[tpIndex].dash.TargetName = tpName;
+            myTargets[tpIndex].config.TargetName = tpName;
             if (myTargets[tpIndex].monitors != null)
             {
                 foreach (MonitorForm tmp in myTargets[tpIndex].monitors)
                 {
-                    tmp.TargetName = oldName.Replace(oldName, tpName);
+                    tmp.TargetName = tpName;
                 }
             }
             
             foreach(ToolStripItem menuItem in mnuViewDash.DropDownItems)
             {
-                menuItem.Text = menuItem.Text.Replace(oldName, tpName);
+                if (mnuViewDash.DropDownItems.IndexOf(menuItem) == tpIndex)
+                    menuItem.Text = tpName;
             }
 
             foreach (ToolStripItem menuItem in mnuViewConfig.DropDownItems)
             {
-                menuItem.Text = menuItem.Text.Replace(oldName, tpName);
+                if (mnuViewConfig.DropDownItems.IndexOf(menuItem) == tpIndex)
+                    menuItem.Text = tpName;
             }
 
             foreach (ToolStripItem menuItem in mnuViewMonitor.DropDownItems)
             {
-                menuItem.Text = menuItem.Text.Replace(oldName, tpName);
+                if (menuItem.Text == oldName)
+                    menuItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsDash.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbsDash.DropDownItems.IndexOf(tbItem) == tpIndex)
+                    tbItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsTarCfg.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbsTarCfg.DropDownItems.IndexOf(tbItem) == tpIndex)
+                    tbItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsMonitor.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbItem.Text == oldName)
+                    tbItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsStop.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbsStop.DropDownItems.IndexOf(tbItem) == tpIndex + 1)
+                    tbItem.Text = tpName;
             }
         }
 
