@@ -469,8 +469,10 @@ namespace SeldaNia
                 // Delete that target
                 tabDevs.TabPages.RemoveAt(selected);
                 // Tab pages and myTargets are removed at the same index so they stay in parallel.
-                // The Id values held by the later controls are not renumbered.
+                // The later controls are renumbered so each Id is again its tab position.
                 myTargets.RemoveAt(selected);
+                for (int i = selected; i < myTargets.Count; i++)
+                    myTargets[i].Id = i;
 
                 // raise the event that the target was deleted
                 if (TargetDeletedDelegate != null)
