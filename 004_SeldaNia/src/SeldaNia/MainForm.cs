@@ -2402,6 +2402,7 @@ namespace SeldaNia
 
         /// <summary>
         /// Returns the live list for the first target with this name, or null if there is none.
+        /// The list is refilled from the dashboard's current faults, monitors and controls.
         /// </summary>
         public List<OzParameter> GetParametersForTarget(string targetName)
         {
@@ -2409,6 +2410,11 @@ namespace SeldaNia
             {
                 if (myTargets[i].name == targetName)
                 {
+                    DashboardSetup ds = myTargets[i].dash.GetSessionConfig();
+                    myTargets[i].parameters.Clear();
+                    myTargets[i].parameters.AddRange(ds.faults);
+                    myTargets[i].parameters.AddRange(ds.monitors);
+                    myTargets[i].parameters.AddRange(ds.controls);
                     return myTargets[i].parameters;
                 }
             }
