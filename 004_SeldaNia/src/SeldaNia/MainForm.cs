@@ -752,6 +752,7 @@ namespace SeldaNia
                 }
             }
 
+            ParentClosingEvent = true;
             Application.Exit();
         }
         #endregion
