@@ -469,8 +469,10 @@ namespace SeldaNia
                 // Delete that target
                 tabDevs.TabPages.RemoveAt(selected);
                 // Tab pages and myTargets are removed at the same index so they stay in parallel.
-                // The Id values held by the later controls are not renumbered.
+                // The later controls are renumbered so each Id is again its tab position.
                 myTargets.RemoveAt(selected);
+                for (int i = selected; i < myTargets.Count; i++)
+                    myTargets[i].Id = i;
 
                 // raise the event that the target was deleted
                 if (TargetDeletedDelegate != null)
@@ -599,7 +601,7 @@ namespace SeldaNia
                 this.Update();
 
                 // The bus object itself is handed to the worker; the completion handler finds the
-                // owning control by comparing bus Ids.
+                // owning control by the protocol in the bus's client list.
                 worker.RunWorkerAsync(bus);
 
             }
@@ -714,9 +716,9 @@ namespace SeldaNia
                 {
                     for (int i = 0; i < myTargets[ucc].BusCount; i++)
                     {
-                        // There is no break, so if several controls share the bus Id the last
-                        // match wins.
-                        if (myTargets[ucc].GetBus(i).Id == bus.Id)
+                        // GetBus returns a new bus with a new Id on every call, so the control is
+                        // found by the protocol object it handed to ConnectBus instead.
+                        if (myTargets[ucc].GetBusses()[i].Clients.Contains(bus.Clients[0]))
                         {
                             uc = myTargets[ucc];
                         }

@@ -752,6 +752,7 @@ namespace SeldaNia
                 }
             }
 
+            ParentClosingEvent = true;
             Application.Exit();
         }
         #endregion
@@ -1045,6 +1046,7 @@ namespace SeldaNia
                 }
             }
 
+            tbsStop.DropDownItems.RemoveAt(index + 1);
             myTargets.RemoveAt(index);
         }
 
@@ -1453,6 +1455,7 @@ namespace SeldaNia
                 if (fileName == null)
                 {// no file to load
                     clsGlobal.g_DebugLog.WriteLine("MainForm.OpenSession: LoadForm returned null.");
+                    isLoadingSession = false;
                     return;
                 }
             }            
@@ -1460,6 +1463,7 @@ namespace SeldaNia
             if (!System.IO.File.Exists(fileName))
             {
                 clsGlobal.g_DebugLog.WriteLine("MainForm.OpenSession: " + fileName + " does not exist.");
+                isLoadingSession = false;
                 return;
             }
 
@@ -1484,7 +1488,7 @@ namespace SeldaNia
             {
                 clsGlobal.g_DebugLog.WriteLine("MainForm.OpenSession: " + err);
                 MessageBox.Show(err.ToString(), "Main.OpenSession Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-
+                isLoadingSession = false;
                 return;
             }           
 
@@ -1945,7 +1949,7 @@ namespace SeldaNia
             string tpName = tp.Text;
             int tpIndex = (int)tp.Tag;
 
-            if (myTargets == null || tpIndex > myTargets.Count)            
+            if (myTargets == null || tpIndex >= myTargets.Count)            
             {
                 return;
             }            
@@ -1953,50 +1957,56 @@ namespace SeldaNia
             string oldName = myTargets[tpIndex].name;
 
             myTargets[tpIndex].name = tpName;
-            // Replacing the whole old name inside itself yields tpName.
-            myTargets[tpIndex].dash.TargetName = oldName.Replace(oldName, tpName);
-            myTargets[tpIndex].config.TargetName = oldName.Replace(oldName, tpName);
+            myTargets[tpIndex].dash.TargetName = tpName;
+            myTargets[tpIndex].config.TargetName = tpName;
             if (myTargets[tpIndex].monitors != null)
             {
                 foreach (MonitorForm tmp in myTargets[tpIndex].monitors)
                 {
-                    tmp.TargetName = oldName.Replace(oldName, tpName);
+                    tmp.TargetName = tpName;
                 }
             }
             
             foreach(ToolStripItem menuItem in mnuViewDash.DropDownItems)
             {
-                menuItem.Text = menuItem.Text.Replace(oldName, tpName);
+                if (mnuViewDash.DropDownItems.IndexOf(menuItem) == tpIndex)
+                    menuItem.Text = tpName;
             }
 
             foreach (ToolStripItem menuItem in mnuViewConfig.DropDownItems)
             {
-                menuItem.Text = menuItem.Text.Replace(oldName, tpName);
+                if (mnuViewConfig.DropDownItems.IndexOf(menuItem) == tpIndex)
+                    menuItem.Text = tpName;
             }
 
             foreach (ToolStripItem menuItem in mnuViewMonitor.DropDownItems)
             {
-                menuItem.Text = menuItem.Text.Replace(oldName, tpName);
+                if (menuItem.Text == oldName)
+                    menuItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsDash.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbsDash.DropDownItems.IndexOf(tbItem) == tpIndex)
+                    tbItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsTarCfg.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbsTarCfg.DropDownItems.IndexOf(tbItem) == tpIndex)
+                    tbItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsMonitor.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbItem.Text == oldName)
+                    tbItem.Text = tpName;
             }
 
             foreach (ToolStripItem tbItem in tbsStop.DropDownItems)
             {
-                tbItem.Text = tbItem.Text.Replace(oldName, tpName);
+                if (tbsStop.DropDownItems.IndexOf(tbItem) == tpIndex + 1)
+                    tbItem.Text = tpName;
             }
         }
 
@@ -2166,12 +2176,14 @@ namespace SeldaNia
                     stsConnect.Image = Resources.solid_red_circle;
                     tbsConnect.Enabled = true;
                     tbsDiscon.Enabled = false;
+                    mnuConDis.Enabled = false;
                     break;
 
                 case OzCommmsStatus.CONNECTED:
                     stsConnect.Image = Resources.solid_green_circle;
                     tbsConnect.Enabled = false;
                     tbsDiscon.Enabled = true;
+                    mnuConDis.Enabled = true;
                     break;
 
                 default:
@@ -2350,12 +2362,14 @@ namespace SeldaNia
 
             Errors[] errs = clsGlobal.g_CommsManager.CloseAllBusses();
             bool closefailed = false;
+            string errText = "";
 
             foreach (Errors err in errs)
             {
                 if (err.ErrExists)
                 {
                     closefailed = true;
+                    errText += err.ToString() + "\n";
                     clsGlobal.g_DebugLog.WriteLine(err.ToString());
                 }
             }
@@ -2363,7 +2377,7 @@ namespace SeldaNia
             if (closefailed)
             {
                 clsGlobal.g_DebugLog.WriteLine("Error disconnecting");
-                MessageBox.Show(errs.ToString(), "Disconnect Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(errText, "Disconnect Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 SetConnectionStatus(OzCommmsStatus.ERROR);
             }
             else
@@ -2389,6 +2403,7 @@ namespace SeldaNia
 
         /// <summary>
         /// Returns the live list for the first target with this name, or null if there is none.
+        /// The list is refilled from the dashboard's current faults, monitors and controls.
         /// </summary>
         public List<OzParameter> GetParametersForTarget(string targetName)
         {
@@ -2396,6 +2411,11 @@ namespace SeldaNia
             {
                 if (myTargets[i].name == targetName)
                 {
+                    DashboardSetup ds = myTargets[i].dash.GetSessionConfig();
+                    myTargets[i].parameters.Clear();
+                    myTargets[i].parameters.AddRange(ds.faults);
+                    myTargets[i].parameters.AddRange(ds.monitors);
+                    myTargets[i].parameters.AddRange(ds.controls);
                     return myTargets[i].parameters;
                 }
             }
