@@ -271,6 +271,7 @@ namespace SeldaNia.Forms
                 }
                 else
                 {
+                    parm.Values.Clear();
                     foreach (string v in values)
                     {
                         parm.Values.Add(v.Trim());
