@@ -33,7 +33,7 @@ namespace SeldaNia.Forms
                     maxPid = p.PID;
                 }
             }
-            nextPid = (maxPid == -1 ? 0 : maxPid);
+            nextPid = (maxPid == -1 ? 0 : maxPid + 1);
             myParmTypes = new List<OzParameterTypes>();
 
             foreach (OzParameterTypes pt in Enum.GetValues(typeof(OzParameterTypes)))
