@@ -117,8 +117,8 @@ namespace SeldaNia.Forms
                 pnlMon.Enabled = true;
                 cbProg.Enabled = true;
                 txtInit.Enabled = true;
-                txtMin.Enabled = true;
-                txtMax.Enabled = false;
+                txtMin.Enabled = false;
+                txtMax.Enabled = true;
                 txtBut.Enabled = false;
                 udDec.Enabled = false;
                 udStep.Enabled = false;
@@ -227,7 +227,7 @@ namespace SeldaNia.Forms
             }
 
             int max;
-            if (Int32.TryParse(txtMin.Text, out max))
+            if (Int32.TryParse(txtMax.Text, out max))
             {
                 parm.MaxValue = max;
             }
