@@ -591,9 +591,9 @@ namespace SeldaNia.Forms
         {
             //Clear the faults
             myFaults.Clear();
-            // The loop stops at index 2, so the first two children of gbFaults are kept. One of
-            // them is the reset button.
-            for (int i = gbFaults.Controls.Count - 1; i > 1; i--)
+            // The loop stops at index 1, so only the first child of gbFaults, the reset button,
+            // is kept.
+            for (int i = gbFaults.Controls.Count - 1; i > 0; i--)
                 gbFaults.Controls.RemoveAt(i);
 
             //clear the monitor
