@@ -741,13 +741,13 @@ namespace SeldaNia
         {
             if (dgvConfig.DeletedRows.Count > 0)
             {
-                // Each removed row is unchecked in the list by PID. The ID cell is cast straight
-                // to ushort, so it must hold a ushort value, not hex text.
+                // Each removed row is unchecked in the list by PID. The ID cell may hold a number
+                // or hex text.
                 cbList.Tag = "deleted";
                 while (dgvConfig.DeletedRows.Count > 0)
                 {
                     DataGridViewRow rem = dgvConfig.DeletedRows.Dequeue();
-                    ushort pid = (ushort)rem.Cells[0].Value;
+                    ushort pid = Convert.ToUInt16(HexStringToObject(rem.Cells[0].Value.ToString()));
                     for (ushort i = 0; i < myConfig.Count; i++)
                     {
                         if (myConfig[i].PID == pid)
