@@ -1314,7 +1314,7 @@ namespace SeldaNia
 					default:
 						{
 						   // This is the branch for every data type not listed above.
-						   o = float.Parse(newHex, System.Globalization.NumberStyles.AllowHexSpecifier);
+						   o = uint.Parse(newHex, System.Globalization.NumberStyles.AllowHexSpecifier);
 						   break;
 						}
 				}
