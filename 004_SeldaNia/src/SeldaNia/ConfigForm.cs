@@ -1120,6 +1120,7 @@ namespace SeldaNia
                                     else
                                     {                                        
                                         v.ErrorText = o.Status.ToDescription();                                        
+                                        dgvConfig.InvalidateRow(v.Index);
                                     }
                                     // The target cell's background shows whether a value is
                                     // confirmed. Pale goldenrod means no OK reply yet; otherwise
@@ -1150,17 +1151,16 @@ namespace SeldaNia
                 {
                      if (func.Status != OzConfigStatus.OK)
                     {
-                        // The message box is chosen by MessageId, while the branch above was
-                        // entered by register address.
-                        if (func.MessageId == CFG_PW_ADDR)
+                        // The message box is chosen by register address, like the branch above.
+                        if (pid == CFG_PW_ADDR)
                         {
                             MessageBox.Show("Incorrect Password.", "Reset Failed.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
-                        else if (func.MessageId == CFG_RESET_ADDR)
+                        else if (pid == CFG_RESET_ADDR)
                         {
                             MessageBox.Show("Error reseting Target: " + func.Status.ToDescription(), "Reset Failed.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
-                        else if (func.MessageId == CFG_RELOAD_ADDR)
+                        else if (pid == CFG_RELOAD_ADDR)
                         {
                             MessageBox.Show("Error reloading Target: " + func.Status.ToDescription(), "Reload Failed.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
