@@ -1120,8 +1120,8 @@ namespace SeldaNia
                                     else
                                     {                                        
                                         v.ErrorText = o.Status.ToDescription();                                        
-                                        dgvConfig.InvalidateRow(v.Index);
                                     }
+                                    dgvConfig.InvalidateRow(v.Index);
                                     // The target cell's background shows whether a value is
                                     // confirmed. Pale goldenrod means no OK reply yet; otherwise
                                     // it copies the user cell's background.
