@@ -741,13 +741,13 @@ namespace SeldaNia
         {
             if (dgvConfig.DeletedRows.Count > 0)
             {
-                // Each removed row is unchecked in the list by PID. The ID cell is cast straight
-                // to ushort, so it must hold a ushort value, not hex text.
+                // Each removed row is unchecked in the list by PID. The ID cell may hold a number
+                // or hex text.
                 cbList.Tag = "deleted";
                 while (dgvConfig.DeletedRows.Count > 0)
                 {
                     DataGridViewRow rem = dgvConfig.DeletedRows.Dequeue();
-                    ushort pid = (ushort)rem.Cells[0].Value;
+                    ushort pid = Convert.ToUInt16(HexStringToObject(rem.Cells[0].Value.ToString()));
                     for (ushort i = 0; i < myConfig.Count; i++)
                     {
                         if (myConfig[i].PID == pid)
@@ -1121,6 +1121,7 @@ namespace SeldaNia
                                     {                                        
                                         v.ErrorText = o.Status.ToDescription();                                        
                                     }
+                                    dgvConfig.InvalidateRow(v.Index);
                                     // The target cell's background shows whether a value is
                                     // confirmed. Pale goldenrod means no OK reply yet; otherwise
                                     // it copies the user cell's background.
@@ -1150,17 +1151,16 @@ namespace SeldaNia
                 {
                      if (func.Status != OzConfigStatus.OK)
                     {
-                        // The message box is chosen by MessageId, while the branch above was
-                        // entered by register address.
-                        if (func.MessageId == CFG_PW_ADDR)
+                        // The message box is chosen by register address, like the branch above.
+                        if (pid == CFG_PW_ADDR)
                         {
                             MessageBox.Show("Incorrect Password.", "Reset Failed.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
-                        else if (func.MessageId == CFG_RESET_ADDR)
+                        else if (pid == CFG_RESET_ADDR)
                         {
                             MessageBox.Show("Error reseting Target: " + func.Status.ToDescription(), "Reset Failed.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
-                        else if (func.MessageId == CFG_RELOAD_ADDR)
+                        else if (pid == CFG_RELOAD_ADDR)
                         {
                             MessageBox.Show("Error reloading Target: " + func.Status.ToDescription(), "Reload Failed.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
@@ -1314,7 +1314,7 @@ namespace SeldaNia
 					default:
 						{
 						   // This is the branch for every data type not listed above.
-						   o = float.Parse(newHex, System.Globalization.NumberStyles.AllowHexSpecifier);
+						   o = uint.Parse(newHex, System.Globalization.NumberStyles.AllowHexSpecifier);
 						   break;
 						}
 				}

@@ -33,7 +33,7 @@ namespace SeldaNia.Forms
                     maxPid = p.PID;
                 }
             }
-            nextPid = (maxPid == -1 ? 0 : maxPid);
+            nextPid = (maxPid == -1 ? 0 : maxPid + 1);
             myParmTypes = new List<OzParameterTypes>();
 
             foreach (OzParameterTypes pt in Enum.GetValues(typeof(OzParameterTypes)))
@@ -117,8 +117,8 @@ namespace SeldaNia.Forms
                 pnlMon.Enabled = true;
                 cbProg.Enabled = true;
                 txtInit.Enabled = true;
-                txtMin.Enabled = true;
-                txtMax.Enabled = false;
+                txtMin.Enabled = false;
+                txtMax.Enabled = true;
                 txtBut.Enabled = false;
                 udDec.Enabled = false;
                 udStep.Enabled = false;
@@ -227,7 +227,7 @@ namespace SeldaNia.Forms
             }
 
             int max;
-            if (Int32.TryParse(txtMin.Text, out max))
+            if (Int32.TryParse(txtMax.Text, out max))
             {
                 parm.MaxValue = max;
             }
@@ -271,6 +271,7 @@ namespace SeldaNia.Forms
                 }
                 else
                 {
+                    parm.Values.Clear();
                     foreach (string v in values)
                     {
                         parm.Values.Add(v.Trim());
