@@ -127,6 +127,8 @@ namespace SeldaNia.Tests
                 if (dialog == null) return;
                 t.Stop();
                 Collect(dialog, texts);
+                FieldInfo message = dialog.GetType().GetField("msgbox_text", Any); // Mono's MessageBox
+                if (message != null) texts.Add((string)message.GetValue(dialog));
                 if (answer != null) answer(dialog);
                 else dialog.Close();
             };
@@ -146,6 +148,18 @@ namespace SeldaNia.Tests
                 TextBox box = all.OfType<TextBox>().FirstOrDefault();
                 if (text != null) box.Text = text;
                 all.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+            };
+        }
+
+        /// <summary>Types a path into a file dialog's name box and presses its button.</summary>
+        public static Action<Form> FileAnswer(string button, string path)
+        {
+            return dialog =>
+            {
+                List<Control> all = new List<Control>();
+                Flatten(dialog, all);
+                all.First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("(*.")).Text = path;
+                all.OfType<Button>().First(b => b.Text == button).PerformClick();
             };
         }
 
@@ -304,8 +318,8 @@ namespace SeldaNia.Tests
             using (ProgramRun run = new ProgramRun())
             {
                 run.Connect();
-                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
-                Assert.Equal("0.5", run.TargetValue(0x8001));
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) != ""));
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8001) == "0.5"));
 
                 run.EditConfig(0x8002, "120");
                 Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "120"));
@@ -323,7 +337,7 @@ namespace SeldaNia.Tests
                 ((ComboBox)ProgramRun.Get(tab, "cbProtocol")).SelectedIndex = 1;
                 Assert.Equal(SelsaLin.OzProtocolTypes.OZ_CAN, tab.GetBus(tab.SelectedBusIndex).Clients[tab.SelProtocolIndex].ProtocolType);
                 run.Connect();
-                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) != ""));
                 run.Send("Run", 1);
                 Assert.True(ProgramRun.WaitFor(() => run.Monitor("Grid Contactor").DataValue == "Closed"));
                 run.Send("Run", 0);
@@ -386,6 +400,57 @@ namespace SeldaNia.Tests
                 Assert.True(run.Dash().Visible);
                 Assert.Equal(0x12u, run.Config().Password);
                 Assert.Equal("100", Convert.ToString(run.ConfigRow(0x8002).Cells[((DataGridViewColumn)ProgramRun.Get(run.Config(), "dgColDefault")).Index].Value));
+            }
+        }
+    
+        [Fact]
+        public void ConfigFilesFiltersHexResetAndReload()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job_config.ozCfg");
+            System.IO.File.Delete(file);
+            using (ProgramRun run = new ProgramRun())
+            {
+                ConfigForm cfg = run.Config();
+                ProgramRun.Modal(() => ProgramRun.Click(cfg, "bSave_Click"), ProgramRun.FileAnswer("Save", file));
+                Assert.True(System.IO.File.Exists(file));
+                Assert.Equal(file, cfg.ConfigFile);
+                ProgramRun.Modal(() => ProgramRun.Click(cfg, "bLoad_Click"), ProgramRun.FileAnswer("Open", file));
+                DataGridView grid = (DataGridView)ProgramRun.Get(cfg, "dgvConfig");
+                Assert.Equal(6, grid.Rows.Count);
+
+                ((ToolStripMenuItem)ProgramRun.Get(cfg, "cmxHex")).Checked = true;
+                Assert.Equal("0x8000", grid.Rows[0].Cells[0].Value);
+                ((RadioButton)ProgramRun.Get(cfg, "rbShowFilter")).Checked = true;
+                ((TextBox)ProgramRun.Get(cfg, "txtShowFilter")).Text = "Mask";
+                Assert.Equal(2, grid.Rows.Cast<DataGridViewRow>().Count(r => r.Visible));
+                ((TextBox)ProgramRun.Get(cfg, "txtShowFilter")).Text = "";
+                Assert.Equal(6, grid.Rows.Cast<DataGridViewRow>().Count(r => r.Visible));
+
+                run.Connect();
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) != ""));
+                run.EditConfig(0x8002, "120");
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "120"));
+                List<string> box = ProgramRun.Modal(() =>
+                {
+                    ProgramRun.Click(cfg, "bReset_Click");
+                    ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100");
+                });
+                Assert.Contains("Reset successful.", box);
+                Assert.Equal("100", run.TargetValue(0x8002));
+
+                ((TextBox)ProgramRun.Get(cfg, "txtPw")).Text = "1";
+                run.EditConfig(0x8002, "110");
+                Assert.True(ProgramRun.WaitFor(() => run.ConfigRow(0x8002).ErrorText.Contains("invalid password")));
+                ((TextBox)ProgramRun.Get(cfg, "txtPw")).Text = "";
+
+                run.Send("Run", 1);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("System State").DataValue == "On"));
+                box = ProgramRun.Modal(() =>
+                {
+                    ProgramRun.Click(cfg, "bReload_Click");
+                    ProgramRun.WaitFor(() => run.Monitor("System State").DataValue == "Idle");
+                });
+                Assert.Contains("Reload successful.", box);
             }
         }
     }

@@ -938,7 +938,7 @@ namespace SeldaNia
                 {
                     // The cast throws if the parameter is not an OzParamConfig, and that is
                     // reported as false. Replies that arrive while stopped are also refused.
-                    toBeUpdated.Enqueue((OzParamConfig)newVal);
+                    lock (toBeUpdated) toBeUpdated.Enqueue((OzParamConfig)newVal);
                 }
                 else
                 {
@@ -1014,7 +1014,8 @@ namespace SeldaNia
             // change happens on the UI thread.
             while (toBeUpdated.Count > 0)
             {
-                OzParamConfig func = toBeUpdated.Dequeue();
+                OzParamConfig func;
+                lock (toBeUpdated) func = toBeUpdated.Dequeue();
                 ushort pid = func.Register.Address;
                 // Only addresses of 0x8000 and above are treated as configuration parameters.
                 // Lower addresses are checked only against the password, reset and reload

@@ -655,6 +655,10 @@ namespace SeldaNia
             }
 
             Settings.Default.ParentLoc = Location;
+            // Mono saves a setting still at its default as empty, so the defaults are set as values.
+            Settings.Default.ProductListFile = Settings.Default.ProductListFile;
+            Settings.Default.LastSessionFile = Settings.Default.LastSessionFile;
+            Settings.Default.revHistory = Settings.Default.revHistory;
             Settings.Default.Save();
         }
 

@@ -81,7 +81,7 @@ namespace SelsaLin
             myTimer = new System.Timers.Timer(100);
             myTimer.Stop();
             // Elapsed runs on a thread-pool thread while Send and Read run on the caller's thread,
-            // so both queues are touched from more than one thread without a lock.
+            // and frames arrive on the driver's thread, so the receive queue is locked.
             myTimer.Elapsed += myTimer_Elapsed;
         }
 
@@ -287,7 +287,7 @@ namespace SelsaLin
             {
                 // msg must be non-null on entry; the dequeued payload replaces its ProtocolMessage
                 // before the clients are asked.
-                msg.ProtocolMessage = myRcvQ.Dequeue();
+                lock (myRcvQ) msg.ProtocolMessage = myRcvQ.Dequeue();
             }
             catch
             {
@@ -334,7 +334,7 @@ namespace SelsaLin
                 // that stops polling loses the newest data, not the oldest.
                 if (this.myRcvQ.Count < 1024)
                 {
-                    myRcvQ.Enqueue(msg);
+                    lock (myRcvQ) myRcvQ.Enqueue(msg);
                 }
             }
         }

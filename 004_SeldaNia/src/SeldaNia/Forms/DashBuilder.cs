@@ -73,9 +73,9 @@ namespace SeldaNia.Forms
                     myDelList.Add(myDashParms[i]);
                 }
             }
-            // The form is hidden rather than closed; the caller reads DeleteList and AddParameter
-            // afterwards.
-            this.Hide();
+            // Closing a modal dialog leaves it undisposed; the caller reads DeleteList and
+            // AddParameter afterwards (hiding it instead leaves Mono's owner disabled).
+            this.Close();
         }
 
         private void cbTypes_SelectedIndexChanged(object sender, EventArgs e)
@@ -168,7 +168,7 @@ namespace SeldaNia.Forms
                 }
             }
 
-            this.Hide();
+            this.Close();
         }
 
         private void bCancel_Click(object sender, EventArgs e)

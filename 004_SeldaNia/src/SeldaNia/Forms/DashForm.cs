@@ -738,7 +738,7 @@ namespace SeldaNia.Forms
                 //Start saving them when the timer is started
                 if (upTimer.Enabled && toBeUpdated.Count < 1023)
                 {
-                    this.toBeUpdated.Enqueue(parm);
+                    lock (toBeUpdated) this.toBeUpdated.Enqueue(parm);
                 }
                 else
                 {
@@ -995,7 +995,8 @@ namespace SeldaNia.Forms
             {
                 // Entries are applied in arrival order, so a later reading for the same parameter
                 // overwrites an earlier one within a single tick.
-                OzParameter data = toBeUpdated.Dequeue();
+                OzParameter data;
+                lock (toBeUpdated) data = toBeUpdated.Dequeue();
 
                 if (data == null) continue;
 
