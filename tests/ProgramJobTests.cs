@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using EnumExtensions;
 using OzParameterLib;
 using SeldaNia.Classes;
 using SeldaNia.Forms;
@@ -149,6 +150,23 @@ namespace SeldaNia.Tests
                 if (text != null) box.Text = text;
                 all.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
             };
+        }
+
+        /// <summary>Picks an entry of the dialog's list and presses OK.</summary>
+        public static Action<Form> Choose(int index)
+        {
+            return dialog =>
+            {
+                List<Control> all = new List<Control>();
+                Flatten(dialog, all);
+                all.OfType<ComboBox>().First().SelectedIndex = index;
+                all.OfType<Button>().First(b => b.Text.Replace("&", "") == "OK").PerformClick();
+            };
+        }
+
+        public List<string> Entries(string menu)
+        {
+            return ((ToolStripDropDownItem)Get(Main, menu)).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToList();
         }
 
         /// <summary>Types a path into a file dialog's name box and presses its button.</summary>
@@ -451,6 +469,82 @@ namespace SeldaNia.Tests
                     ProgramRun.WaitFor(() => run.Monitor("System State").DataValue == "Idle");
                 });
                 Assert.Contains("Reload successful.", box);
+            }
+        }
+    
+        [Fact]
+        public void CommsWindowAddsChoosesRenamesAndDeletesTargets()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                ProgramRun.Click(run.Comms, "bAdd_Click");
+                Assert.Equal(2, run.Targets.Count);
+                Assert.Equal(new[] { "AFE 1", "Device 2" }, run.Entries("mnuViewDash"));
+                Assert.Equal(new[] { "All", "AFE 1", "Device 2" }, run.Entries("tbsStop"));
+
+                UCComms tab = run.Comms.myTargets[1];
+                ((ComboBox)ProgramRun.Get(tab, "cbProdId")).SelectedIndex = 0;
+                ProgramRun.Pump(200);
+                Assert.Equal(17, ((List<UCDashMonitor>)ProgramRun.Get(run.Dash(1), "myMonitors")).Count);
+                Assert.Equal(12, ((List<UCDashFault>)ProgramRun.Get(run.Dash(1), "myFaults")).Count);
+                Assert.Equal("CAN Channel 1", tab.GetBus(tab.SelectedBusIndex).BusName);
+
+                ((TextBox)ProgramRun.Get(tab, "txtTarName")).Text = "AFE 11";
+                Assert.Equal("AFE 11", run.Dash(1).TargetName);
+                Assert.Equal(new[] { "AFE 1", "AFE 11" }, run.Entries("mnuViewConfig"));
+
+                ProgramRun.Modal(() => ProgramRun.Click(run.Comms, "bDel_Click"), ProgramRun.Choose(0));
+                Assert.Equal("AFE 11", Assert.Single(run.Comms.myTargets).TargetName);
+                Assert.Equal("AFE 11", run.Dash(0).TargetName);
+                Assert.Equal(new[] { "All", "AFE 11" }, run.Entries("tbsStop"));
+                Assert.Equal(new[] { "AFE 11" }, run.Entries("mnuViewDash"));
+            }
+        }
+    
+        private static Action<Form> Build(string kind, OzParameterTypes type, string name, string values = null)
+        {
+            return dialog =>
+            {
+                ((ComboBox)ProgramRun.Get(dialog, "cbTypes")).SelectedItem = kind;
+                ((ComboBox)ProgramRun.Get(dialog, "cbParm")).SelectedItem = type.ToDescription();
+                ((TextBox)ProgramRun.Get(dialog, "txtName")).Text = name;
+                if (values != null)
+                {
+                    ((TextBox)ProgramRun.Get(dialog, "txtInit")).Text = values;
+                    ((TextBox)ProgramRun.Get(dialog, "txtBut")).Text = "Go";
+                }
+                ((Button)ProgramRun.Get(dialog, "bAdd")).PerformClick();
+            };
+        }
+
+        [Fact]
+        public void DashboardBuilderAddsAndDeletesRowsThatGetDataAndSave()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job_builder.ses");
+            using (ProgramRun run = new ProgramRun())
+            {
+                DashForm dash = run.Dash();
+                ProgramRun.Modal(() => ProgramRun.Call(dash, "OpenBuilder"), dialog =>
+                {
+                    CheckedListBox list = (CheckedListBox)ProgramRun.Get(dialog, "cblDelete");
+                    list.SetItemChecked(list.Items.IndexOf("Power Factor"), true);
+                    ((Button)ProgramRun.Get(dialog, "Delete")).PerformClick();
+                });
+                Assert.DoesNotContain((List<UCDashMonitor>)ProgramRun.Get(dash, "myMonitors"), m => m.DataName == "Power Factor");
+                ProgramRun.Modal(() => ProgramRun.Call(dash, "OpenBuilder"), Build("Monitor", (OzParameterTypes)562, "PF"));
+                ProgramRun.Modal(() => ProgramRun.Call(dash, "OpenBuilder"), Build("Control", OzParameterTypes.CMD_CONTROLS_ON_OFF, "Power", "Stop~0, Start~1"));
+                Assert.Equal(new[] { "Stop~0", "Start~1" }, run.Control("Power").Parameter.Values);
+
+                run.Connect();
+                run.Send("Power", 1);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("PF").DataValue == "100"));
+                run.Send("Power", 0);
+
+                ProgramRun.Modal(() => ProgramRun.Call(run.Main, "SaveSession", file), ProgramRun.Answer("Yes"));
+                ProgramRun.Call(run.Main, "OpenSession", file);
+                ProgramRun.Pump(300);
+                Assert.Equal("PF", run.Monitor("PF").DataName);
+                Assert.Equal(new[] { "Stop~0", "Start~1" }, run.Control("Power").Parameter.Values);
             }
         }
     }

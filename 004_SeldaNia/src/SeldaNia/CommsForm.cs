@@ -466,8 +466,9 @@ namespace SeldaNia
             {
                 string targetName = myTargets[selected].TargetName;
 
-                // Delete that target
-                tabDevs.TabPages.RemoveAt(selected);
+                // Delete that target; disposing the page removes it and disposes its comms control,
+                // so no finalizer disposes that control later on the finalizer thread.
+                tabDevs.TabPages[selected].Dispose();
                 // Tab pages and myTargets are removed at the same index so they stay in parallel.
                 // The later controls are renumbered so each Id is again its tab position.
                 myTargets.RemoveAt(selected);
