@@ -2110,7 +2110,7 @@ namespace SeldaNia
                 if (pce.ProductType.Id == product.Type.Id)
                 {
                     //OK, this is a little weird, but lets; Open the session associated with this product Type... 
-                    string fileName = myExecPath + "\\" + product.SessionFile;
+                    string fileName = System.IO.Path.Combine(myExecPath, product.SessionFile);
 
                     List<TargetDescriptor> tar = new List<TargetDescriptor>();
 

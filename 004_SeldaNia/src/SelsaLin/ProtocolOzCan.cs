@@ -41,7 +41,7 @@ namespace SelsaLin
             if (!File.Exists(fileName))
             {
                 execPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                fileName = execPath + @"\" + fileName;
+                fileName = Path.Combine(execPath, fileName);
                 fileName = fileName.Replace("file:\\", "");
 
                 if (!File.Exists(fileName))

@@ -77,7 +77,7 @@ namespace SessionFileLib
                             if (!File.Exists(target.ConfigSettings.configFile)) {
                                 FileInfo fi = new FileInfo(target.ConfigSettings.configFile);
 
-                                target.ConfigSettings.configFile = GetPath(fileName) + "\\" + fi.Name;
+                                target.ConfigSettings.configFile = Path.Combine(GetPath(fileName), fi.Name);
 
                                 if (File.Exists(target.ConfigSettings.configFile)) {
                                     // The result of this read replaces whatever LoadCfgData
