@@ -547,5 +547,21 @@ namespace SeldaNia.Tests
                 Assert.Equal(new[] { "Stop~0", "Start~1" }, run.Control("Power").Parameter.Values);
             }
         }
+    
+        [Fact]
+        public void ConnectAllWithTwoTargetsOnOneChannel()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                ProgramRun.Click(run.Comms, "bAdd_Click");
+                ((ComboBox)ProgramRun.Get(run.Comms.myTargets[1], "cbProdId")).SelectedIndex = 0;
+                ((TextBox)ProgramRun.Get(run.Comms.myTargets[1], "txtTarId")).Text = "0x2";
+                ProgramRun.Pump(200);
+                run.ShowDash(1);
+                List<string> errors = ProgramRun.Modal(() => run.Connect());
+                Assert.Empty(errors);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("Line Volt AB", 1).DataValue == "400"));
+            }
+        }
     }
 }

@@ -99,6 +99,8 @@ namespace SeldaNia.Classes
         /// </summary>
         /// <param name="bus">New bus to add if not already there</param>
         /// <returns>Error status</returns>
+        // Connect workers of several targets run at once; adding and opening go one at a time.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public Errors AddBus(ref CommsBus bus)
         {
             bool found = false;
@@ -146,6 +148,7 @@ namespace SeldaNia.Classes
         /// Binds a protocol to a particular bus...
         /// </summary>
         /// <param name="protocol"></param>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public Errors AddProtocol(CommsProtocol protocol)
         {
             CommsBus bus = null;
@@ -217,6 +220,7 @@ namespace SeldaNia.Classes
         /// </summary>
         /// <param name="busName">Name of bus to open</param>
         /// <returns>Error structure</returns>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public Errors OpenBus(string busName)
         {
             Errors retStatus = new Errors();
