@@ -279,6 +279,12 @@ namespace SeldaNia.Tests
                 ProgramRun.Click(run.Main, "mnuConDis_Click");
                 Assert.Equal("Disconnected", run.Status);
                 run.Connect();
+
+                // File › Exit, then Cancel at the save prompt, leaves the target connected.
+                ProgramRun.Modal(() => ProgramRun.Click(run.Main, "mnuFileExit_Click"), ProgramRun.Answer("Cancel"));
+                run.Send("DC Voltage Setpoint", 690);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("DC Voltage Ref").DataValue == "690"));
+                run.Send("DC Voltage Setpoint", 700);
             }
         }
 

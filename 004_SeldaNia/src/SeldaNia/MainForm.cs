@@ -743,17 +743,17 @@ namespace SeldaNia
 
         private void mnuFileExit_Click(object sender, EventArgs e)
         {
-            if (clsGlobal.g_CommsManager != null)
-            {
-                clsGlobal.g_CommsManager.CloseAllBusses();
-            }
-
             if (mySessionFile != null)
             {
                 if (SaveSession(mySessionFile))
                 {// if true, then user canceled
                     return;
                 }
+            }
+
+            if (clsGlobal.g_CommsManager != null)
+            {
+                clsGlobal.g_CommsManager.CloseAllBusses();
             }
 
             ParentClosingEvent = true;
