@@ -414,9 +414,12 @@ namespace SeldaNia.Tests
                 run.ShowDash();
                 run.Dash().Location = new Point(200, 30);
                 ((TextBox)ProgramRun.Get(run.Config(), "txtPw")).Text = "12";
+                ProgramRun.Click(run.Comms, "bAdd_Click");
                 ProgramRun.Modal(() => ProgramRun.Call(run.Main, "SaveSession", file), ProgramRun.Answer("Yes"));
 
-                ProgramRun.Call(run.Main, "OpenSession", file);
+                // A target without a product (no config file) saves and opens without an error;
+                // having no busses, it gets no tab.
+                Assert.Empty(ProgramRun.Modal(() => ProgramRun.Call(run.Main, "OpenSession", file)));
                 ProgramRun.Pump(300);
                 Assert.Equal("AFE 1", Assert.Single(run.Comms.myTargets).TargetName);
                 Assert.Equal(17, ((List<UCDashMonitor>)ProgramRun.Get(run.Dash(), "myMonitors")).Count);

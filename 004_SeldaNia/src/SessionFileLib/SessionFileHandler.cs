@@ -74,7 +74,7 @@ namespace SessionFileLib
                             // If the config file location isn't in the working directory,
                             // maybe it was moved to the session file's directory.  Check
                             // again.
-                            if (!File.Exists(target.ConfigSettings.configFile)) {
+                            if (!string.IsNullOrEmpty(target.ConfigSettings.configFile) && !File.Exists(target.ConfigSettings.configFile)) {
                                 FileInfo fi = new FileInfo(target.ConfigSettings.configFile);
 
                                 target.ConfigSettings.configFile = Path.Combine(GetPath(fileName), fi.Name);
@@ -701,7 +701,7 @@ namespace SessionFileLib
                         LoadWindowData(ref target.config, n.ChildNodes);
                 }
 
-                if (target.ConfigSettings.configFile != null) {
+                if (!string.IsNullOrEmpty(target.ConfigSettings.configFile)) {
                     errs = ConfigFileHandler.Read(target.ConfigSettings.configFile, ref target.ConfigSettings.parms);
                 }
             }
