@@ -1560,10 +1560,6 @@ namespace SeldaNia
 
             Errors err;
 
-            // The parameters list holds only faults, monitors and controls. Version and config
-            // entries are not added, so GetParametersForTarget returns just those three kinds.
-            myTargets[index].parameters.Clear();
-
             foreach (CommsBus bus in target.CommsSettings.busses)
             {
                 err = myComForm.myTargets[index].AddBus(bus);
@@ -1595,19 +1591,16 @@ namespace SeldaNia
             foreach (OzParamFault fault in target.DashboardSettings.faults)
             {
                 myTargets[index].dash.AddFault(fault);
-                myTargets[index].parameters.Add(fault);
             }
 
             foreach (OzParamMonitor monitor in target.DashboardSettings.monitors)
             {
                 myTargets[index].dash.AddMonitor(monitor);
-                myTargets[index].parameters.Add(monitor);
             }
 
             foreach (OzParamControl control in target.DashboardSettings.controls)
             {
                 myTargets[index].dash.AddControl(control);
-                myTargets[index].parameters.Add(control);
             }
 
             DashForm.VersionFields tmpField;
@@ -1971,17 +1964,9 @@ namespace SeldaNia
                 }
             }
             
-            foreach(ToolStripItem menuItem in mnuViewDash.DropDownItems)
-            {
-                if (mnuViewDash.DropDownItems.IndexOf(menuItem) == tpIndex)
-                    menuItem.Text = tpName;
-            }
+            mnuViewDash.DropDownItems[tpIndex].Text = tpName;
 
-            foreach (ToolStripItem menuItem in mnuViewConfig.DropDownItems)
-            {
-                if (mnuViewConfig.DropDownItems.IndexOf(menuItem) == tpIndex)
-                    menuItem.Text = tpName;
-            }
+            mnuViewConfig.DropDownItems[tpIndex].Text = tpName;
 
             foreach (ToolStripItem menuItem in mnuViewMonitor.DropDownItems)
             {
@@ -1989,17 +1974,9 @@ namespace SeldaNia
                     menuItem.Text = tpName;
             }
 
-            foreach (ToolStripItem tbItem in tbsDash.DropDownItems)
-            {
-                if (tbsDash.DropDownItems.IndexOf(tbItem) == tpIndex)
-                    tbItem.Text = tpName;
-            }
+            tbsDash.DropDownItems[tpIndex].Text = tpName;
 
-            foreach (ToolStripItem tbItem in tbsTarCfg.DropDownItems)
-            {
-                if (tbsTarCfg.DropDownItems.IndexOf(tbItem) == tpIndex)
-                    tbItem.Text = tpName;
-            }
+            tbsTarCfg.DropDownItems[tpIndex].Text = tpName;
 
             foreach (ToolStripItem tbItem in tbsMonitor.DropDownItems)
             {
@@ -2007,11 +1984,7 @@ namespace SeldaNia
                     tbItem.Text = tpName;
             }
 
-            foreach (ToolStripItem tbItem in tbsStop.DropDownItems)
-            {
-                if (tbsStop.DropDownItems.IndexOf(tbItem) == tpIndex + 1)
-                    tbItem.Text = tpName;
-            }
+            tbsStop.DropDownItems[tpIndex + 1].Text = tpName;
         }
 
         private void myComForm_TargetAdded(object sender, EventArgs e)
@@ -2407,7 +2380,8 @@ namespace SeldaNia
 
         /// <summary>
         /// Returns the live list for the first target with this name, or null if there is none.
-        /// The list is refilled from the dashboard's current faults, monitors and controls.
+        /// The list is refilled from the dashboard's current faults, monitors and controls (no
+        /// version or config entries).
         /// </summary>
         public List<OzParameter> GetParametersForTarget(string targetName)
         {
