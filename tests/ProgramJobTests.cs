@@ -127,7 +127,9 @@ namespace SeldaNia.Tests
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
                 if (dialog == null) return;
                 t.Stop();
-                Collect(dialog, texts);
+                List<Control> all = new List<Control>();
+                Flatten(dialog, all);
+                texts.AddRange(all.Select(c => c.Text));
                 FieldInfo message = dialog.GetType().GetField("msgbox_text", Any); // Mono's MessageBox
                 if (message != null) texts.Add((string)message.GetValue(dialog));
                 if (answer != null) answer(dialog);
@@ -187,15 +189,6 @@ namespace SeldaNia.Tests
             {
                 all.Add(c);
                 Flatten(c, all);
-            }
-        }
-
-        private static void Collect(Control parent, List<string> texts)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                texts.Add(c.Text);
-                Collect(c, texts);
             }
         }
 
