@@ -3,6 +3,7 @@
 // Behind it sits a simulated CAN bus with one target device (see Device.cs). Status values and
 // version numbers here are this stand-in's own choices.
 using System;
+using System.Threading;
 
 namespace vxlapi_NET20
 {
@@ -71,6 +72,20 @@ namespace vxlapi_NET20
         internal const uint HwType = 21;
         internal const uint HwIndex = 0;
 
+        /// <summary>
+        /// Test hook: while set, the XL_ call of this name fails with XL_ERR_WRONG_PARAMETER, and
+        /// Failures counts the failed calls.
+        /// </summary>
+        public static string FailCall;
+        public static int Failures;
+
+        private static bool Fails(string call)
+        {
+            if (call != FailCall) return false;
+            Interlocked.Increment(ref Failures);
+            return true;
+        }
+
         public XLClass.XLstatus XL_OpenDriver()
         {
             return XLClass.XLstatus.XL_SUCCESS;
@@ -84,6 +99,7 @@ namespace vxlapi_NET20
 
         public XLClass.XLstatus XL_GetDriverConfig(ref XLClass.xl_driver_config config)
         {
+            if (Fails("XL_GetDriverConfig")) return XLClass.XLstatus.XL_ERR_WRONG_PARAMETER;
             if (config == null) config = new XLClass.xl_driver_config();
             config.dllVersion = MakeVersion(1, 0, 5);
             config.channelCount = ChannelCount;
@@ -146,6 +162,7 @@ namespace vxlapi_NET20
 
         public XLClass.XLstatus XL_ActivateChannel(int portHandle, ulong accessMask, uint busType, uint flags)
         {
+            if (Fails("XL_ActivateChannel")) return XLClass.XLstatus.XL_ERR_WRONG_PARAMETER;
             return SimBus.Activate(portHandle) ? XLClass.XLstatus.XL_SUCCESS : XLClass.XLstatus.XL_ERR_INVALID_PORT;
         }
 
@@ -168,7 +185,7 @@ namespace vxlapi_NET20
         /// <summary>Every bit rate is accepted; the simulated bus has no timing.</summary>
         public XLClass.XLstatus XL_CanSetChannelParams(int portHandle, ulong accessMask, XLClass.xl_chip_params chipParams)
         {
-            if (chipParams == null) return XLClass.XLstatus.XL_ERR_WRONG_PARAMETER;
+            if (chipParams == null || Fails("XL_CanSetChannelParams")) return XLClass.XLstatus.XL_ERR_WRONG_PARAMETER;
             return SimBus.PortExists(portHandle) ? XLClass.XLstatus.XL_SUCCESS : XLClass.XLstatus.XL_ERR_INVALID_PORT;
         }
 
@@ -176,6 +193,7 @@ namespace vxlapi_NET20
         public XLClass.XLstatus XL_Receive(int portHandle, ref XLClass.xl_event xlEvent)
         {
             Frame f;
+            if (Fails("XL_Receive")) return XLClass.XLstatus.XL_ERR_WRONG_PARAMETER;
             if (!SimBus.TryReceive(portHandle, out f)) return XLClass.XLstatus.XL_ERR_QUEUE_IS_EMPTY;
             if (xlEvent == null) xlEvent = new XLClass.xl_event();
             xlEvent.tag = 1; // XL_RECEIVE_MSG
