@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using OzCanDriverLib;
+using vxlapi_NET20;
 using Xunit;
 
 namespace SeldaNia.Tests
@@ -53,6 +54,24 @@ namespace SeldaNia.Tests
             string[] channels = null;
             VectorCanDriver driver = new VectorCanDriver(AppName);
             driver.GetDevices(ref channels);
+            try
+            {
+                // No channel found, a channel that cannot be activated or a bit rate that cannot
+                // be set: Init reports the error and the driver stays closed.
+                XLDriver.FailCall = "XL_GetDriverConfig";
+                VectorCanDriver none = new VectorCanDriver(AppName);
+                XLDriver.FailCall = null;
+                Assert.True(none.Init(channels[0], OzCanBitRate.RATE_500KBS).ErrorExists);
+                XLDriver.FailCall = "XL_ActivateChannel";
+                Assert.True(driver.Init(channels[0], OzCanBitRate.RATE_500KBS).ErrorExists);
+                XLDriver.FailCall = "XL_CanSetChannelParams";
+                Assert.True(driver.Init(channels[0], OzCanBitRate.RATE_500KBS).ErrorExists);
+                Assert.False(driver.IsOpen);
+            }
+            finally
+            {
+                XLDriver.FailCall = null;
+            }
             Assert.False(driver.Init(channels[0], OzCanBitRate.RATE_500KBS).ErrorExists);
             ManualResetEvent received = new ManualResetEvent(false);
             driver.DataReceived += (s, e) => received.Set();
@@ -83,9 +102,18 @@ namespace SeldaNia.Tests
                 Assert.Equal(pid, reply.data[0] | reply.data[1] << 8);
                 Assert.Equal(value, BitConverter.ToInt32(reply.data, 2));
                 Assert.Equal(0, reply.data[6]);   // SUCCESS
+
+                // A receive error other than an empty queue waits for the next notification
+                // instead of calling XL_Receive again at once.
+                XLDriver.Failures = 0;
+                XLDriver.FailCall = "XL_Receive";
+                Thread.Sleep(200);
+                XLDriver.FailCall = null;
+                Assert.InRange(XLDriver.Failures, 1, 5000);
             }
             finally
             {
+                XLDriver.FailCall = null;
                 driver.Close();
             }
             Assert.False(driver.IsOpen);

@@ -163,11 +163,12 @@ namespace OzCanDriverLib
                     if (wait != WaitResults.WAIT_TIMEOUT)
                     {
                         // Reset so the inner loop runs at least once. The loop then drains the
-                        // driver queue until XL_ERR_QUEUE_IS_EMPTY, so a single wake-up consumes
-                        // every event already queued.
+                        // driver queue until XL_Receive stops returning XL_SUCCESS (normally
+                        // XL_ERR_QUEUE_IS_EMPTY), so a single wake-up consumes every event already
+                        // queued, and an error waits for the next wake-up.
                         result = XLClass.XLstatus.XL_SUCCESS;
                         // check all messages
-                        while (result != XLClass.XLstatus.XL_ERR_QUEUE_IS_EMPTY)
+                        while (result == XLClass.XLstatus.XL_SUCCESS)
                         {
                             if (closePending) return;
                             // Try to receive a message
@@ -230,6 +231,10 @@ namespace OzCanDriverLib
             uint hwIndex = 0;
             uint chnIndex = 0;
 
+            // A second Init (for example to change the bit rate) first closes the earlier port and
+            // stops its receive thread.
+            if (isChanInit) Close();
+
             UInt32 hwChannel = 1; // Hardware channel is always defaul
 
             UInt32 appChannel = 0; // always start with channel 0
@@ -244,6 +249,10 @@ namespace OzCanDriverLib
                 result = myDriver.XL_SetApplConfig(myAppName, 1, 21, 0, 1, 1);
             }
 
+            if (myCanDevList == null)
+            {
+                return new OzCanErrors(OzCanErrTypes.DEV_MISSING, "VectorCan: no CAN channel found");
+            }
             // Maps the name to its position in myCanDevList. If no name matches, myChnIndex keeps
             // its previous value.
             for (uint i = 0; i < myCanDevList.Length; i++)
@@ -264,12 +273,15 @@ namespace OzCanDriverLib
                         // open port
                         result = myDriver.XL_OpenPort( ref myPort, myAppName, cmask, ref permissionMask,
                                            1, hwChannel);
+                        if (result != XLClass.XLstatus.XL_SUCCESS) throw new Exception("VectorCan: XL_OpenPort " + result);
 
                         result = myDriver.XL_CanRequestChipState(myPort, cmask);
                         // activate channel
                         result = myDriver.XL_ActivateChannel(myPort, cmask, hwChannel, appChannel);
+                        if (result != XLClass.XLstatus.XL_SUCCESS) throw new Exception("VectorCan: XL_ActivateChannel " + result);
 
                         result = myDriver.XL_SetNotification(myPort, ref myEvent, 1);
+                        if (result != XLClass.XLstatus.XL_SUCCESS) throw new Exception("VectorCan: XL_SetNotification " + result);
                         result = myDriver.XL_ResetClock(myPort);
 
                         // Created here but started only after the bit rate is set and rcvQ exists,
@@ -279,6 +291,7 @@ namespace OzCanDriverLib
                     }
                    catch (Exception ee)
                     {
+                        myDriver.XL_ClosePort(myPort);
                         return new OzCanErrors(OzCanErrTypes.INIT_FAILED, ee.Message);
                     }
 
@@ -315,6 +328,12 @@ namespace OzCanDriverLib
                 chipParams.bitrate = 250000;
             }
             result = myDriver.XL_CanSetChannelParams(myPort, myAccMask, chipParams);
+            if (result != XLClass.XLstatus.XL_SUCCESS)
+            {
+                myDriver.XL_ClosePort(myPort);
+                rxThread = null;
+                return new OzCanErrors(OzCanErrTypes.INIT_FAILED, "VectorCan: XL_CanSetChannelParams " + result);
+            }
 
             // A fresh queue on every Init drops messages from an earlier session. It grows past 10
             // entries as needed.
