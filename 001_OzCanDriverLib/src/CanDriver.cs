@@ -163,12 +163,15 @@ namespace OzCanDriverLib
                     }
                 }
             }
+            softing.Close();
+            vector.Close();
+            peak.Close();
             softing = null;
             vector = null;
             peak = null;
 
-            // Dropping the probe drivers and forcing a collection makes them eligible for
-            // finalization, where VectorCanDriver closes its port and driver.
+            // Dropping the closed probe drivers and forcing a collection makes them eligible for
+            // finalization, where VectorCanDriver also closes its driver.
             GC.Collect();
             return devList;
         }
