@@ -35,7 +35,7 @@ namespace SeldaNia.Tests
             gain.ShowHex = true;
             object[] row = gain.ToArray();
             Assert.Equal("0x80", row[4]);
-            Assert.Equal("0x1", row[9]);
+            Assert.Equal("0x180", row[9]);
             Assert.Equal("U16", row[1]);
         }
 

@@ -83,18 +83,17 @@ namespace OzParameterLib
 
             if (ShowHex)
             {
-                // New and target values go through Q scaling before hex formatting, but default,
-                // min and max are only truncated to int. With Units "Q8", a new value of 1.5 shows
-                // as 0x180, while a max of 1.5 shows as 0x1.
+                // All five values go through Q scaling before hex formatting. With Units "Q8", a
+                // new value or a max of 1.5 shows as 0x180.
                 string hexStr = "0x" + NewValue_Int.ToString("X");
                 items[4] = hexStr;
                 hexStr = "0x" + TargetValue_Int.ToString("X");
                 items[5] = hexStr;
-                hexStr = "0x" + ((int)DefaultValue).ToString("X");
+                hexStr = "0x" + GetQValue(DefaultValue).ToString("X");
                 items[7] = hexStr;
-                hexStr = "0x" + ((int)MinValue).ToString("X");
+                hexStr = "0x" + GetQValue(MinValue).ToString("X");
                 items[8] = hexStr;
-                hexStr = "0x" + ((int)MaxValue).ToString("X");
+                hexStr = "0x" + GetQValue(MaxValue).ToString("X");
                 items[9] = hexStr;
             }
 
