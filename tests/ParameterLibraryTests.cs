@@ -75,14 +75,14 @@ namespace SeldaNia.Tests
         [Fact]
         public void RegisterSurvivesSerialization()
         {
-            Register reg = new Register(Register.ModifierType.WRITE, 3, 0x8004, 5, 2.5M, Register.DataSize.SIZE_32_BITS);
+            Register reg = new Register(Register.ModifierType.WRITE, 3, 0x8004, 70000, 2.5M, Register.DataSize.SIZE_32_BITS);
             BinaryFormatter formatter = new BinaryFormatter();
             using (MemoryStream stream = new MemoryStream())
             {
                 formatter.Serialize(stream, reg);
                 stream.Position = 0;
                 Register copy = (Register)formatter.Deserialize(stream);
-                Assert.Equal("3 32772 5 32-Bit Register Size", copy.ToString());
+                Assert.Equal("3 32772 70000 32-Bit Register Size", copy.ToString());
                 Assert.Equal(Register.ModifierType.WRITE, copy.AccessType);
                 Assert.Equal(2.5M, copy.Scaling);
             }

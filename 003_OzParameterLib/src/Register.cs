@@ -76,8 +76,7 @@ namespace OzParameterLib
 
         /// <summary>
         /// Deserialization constructor, with keys matching GetObjectData. DEFAULT_VALUE is read
-        /// back as Int16, while GetObjectData writes myData as an int. The result depends on how
-        /// the serializer converts the stored type.
+        /// back as an int, the type GetObjectData writes myData as.
         /// </summary>
         public Register(SerializationInfo info, StreamingContext ctxt)
         {
@@ -85,7 +84,7 @@ namespace OzParameterLib
                 (Register.ModifierType)info.GetValue("ACCESS_TYPE", typeof(Register.ModifierType)),
                 (byte)info.GetValue("TARGET_ID", typeof(byte)),
                 (ushort)info.GetValue("ADDRESS", typeof(ushort)),
-                (Int16)info.GetValue("DEFAULT_VALUE", typeof(Int16)),
+                (int)info.GetValue("DEFAULT_VALUE", typeof(int)),
                 (Register.DataSize)info.GetValue("DATA_SIZE", typeof(Register.DataSize)),
                 (Decimal)info.GetValue("SCALING", typeof(Decimal))
                 );
