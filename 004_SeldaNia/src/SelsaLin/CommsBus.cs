@@ -69,8 +69,8 @@ namespace SelsaLin
                 myCan.DataReceived += myCan_DataReceived;
             }
 
-            // Ids come from a static counter shared by all instances; the finalizer decrements it,
-            // so ids are not guaranteed unique across the life of the program.
+            // Ids come from a static counter shared by all instances and only ever increase, so a
+            // live bus keeps its id unique.
             myId = lastId++;
 
             myIsOpen = false;
@@ -81,15 +81,13 @@ namespace SelsaLin
             myTimer = new System.Timers.Timer(100);
             myTimer.Stop();
             // Elapsed runs on a thread-pool thread while Send and Read run on the caller's thread,
-            // and frames arrive on the driver's thread, so the receive queue is locked.
+            // and frames arrive on the driver's thread, so both queues are locked.
             myTimer.Elapsed += myTimer_Elapsed;
         }
 
         ~CommsBus()
         {
             Close();
-            if (--lastId < 0)
-                lastId = 0;
         }
 
         public int Id  
@@ -191,8 +189,11 @@ namespace SelsaLin
 
             // Pending outgoing messages are discarded on close and are not sent after a later
             // Open.
-            myTimer.Stop();
-            mySendQ.Clear();
+            lock (mySendQ)
+            {
+                myTimer.Stop();
+                mySendQ.Clear();
+            }
             return errs;
         }
 
@@ -206,16 +207,27 @@ namespace SelsaLin
             {
                 if (prot.Id == msg.ProtocolId)
                 {
-                    // A build error stops the search and is returned as-is; nothing is queued.
-                    if ((errs = prot.BuildMessage(ref msg)).ErrExists)
-                        break;
-
                     try
                     {                        
+                        // A build error stops the search and is returned as-is; nothing is queued.
+                        // A build that throws, such as on text that is not a number, is reported
+                        // as COMMBUS_SENDFAIL.
+                        if ((errs = prot.BuildMessage(ref msg)).ErrExists)
+                            break;
+
                         // Only the protocol-specific payload is queued; the timer later casts it
-                        // to CanDriverMessage, so for CAN buses it must be one.
-                        mySendQ.Enqueue(msg.ProtocolMessage);
-                        myTimer.Start();
+                        // to CanDriverMessage, so for CAN buses it must be one. Only the CAN
+                        // driver drains the queue, so other bus types report COMMBUS_NOTIMP.
+                        if (myCan == null)
+                            errs = new Errors(OzErrors.COMMBUS_NOTIMP, "Bus name: " + BusName);
+                        else
+                        {
+                            lock (mySendQ)
+                            {
+                                mySendQ.Enqueue(msg.ProtocolMessage);
+                                myTimer.Start();
+                            }
+                        }
                     }
                     catch (System.Exception e)
                     {
@@ -283,10 +295,12 @@ namespace SelsaLin
                 msg = null;
                 return new Errors(OzErrors.COMMBUS_MSGQ, "");
             }
+            // A null msg, as left by an empty-queue call, gets a new message so the frame is kept.
+            if (msg == null)
+                msg = new OzProtocolMessage();
             try
             {
-                // msg must be non-null on entry; the dequeued payload replaces its ProtocolMessage
-                // before the clients are asked.
+                // The dequeued payload replaces msg's ProtocolMessage before the clients are asked.
                 lock (myRcvQ) msg.ProtocolMessage = myRcvQ.Dequeue();
             }
             catch
@@ -341,19 +355,22 @@ namespace SelsaLin
 
         private void myTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (mySendQ.Count > 0)
+            lock (mySendQ)
             {
-                if (myCan != null)
+                if (mySendQ.Count > 0)
                 {
-                    CanDriverMessage msg = (CanDriverMessage)mySendQ.Dequeue();
-                    myCan.Send(msg);
+                    if (myCan != null)
+                    {
+                        CanDriverMessage msg = (CanDriverMessage)mySendQ.Dequeue();
+                        myCan.Send(msg);
+                    }
                 }
-            }
 
-            // The timer stops itself once the queue is empty; Send restarts it for each new
-            // message.
-            if (mySendQ.Count == 0)
-                myTimer.Stop();
+                // The timer stops itself once the queue is empty; Send restarts it for each new
+                // message.
+                if (mySendQ.Count == 0)
+                    myTimer.Stop();
+            }
         }
 
         /// <summary>
