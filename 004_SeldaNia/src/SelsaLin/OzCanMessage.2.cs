@@ -373,22 +373,15 @@ namespace SelsaLin
         {
             ulong msgData = 0;
 
-            // Any failure, such as a wrong OzParameter subclass or unparsable text, yields 0
-            // instead of throwing. Types matching neither branch also give 0.
-            try
+            // A failure, such as a wrong OzParameter subclass or unparsable text, throws to the
+            // caller rather than sending 0. Types matching neither branch give 0.
+            if ((pDef.type & OzParameterTypes.CMD) == OzParameterTypes.CMD)
             {
-                if ((pDef.type & OzParameterTypes.CMD) == OzParameterTypes.CMD)
-                {
-                    msgData = PutData(pDef, (OzParamControl)parm);
-                }
-                else if (((pDef.type & OzParameterTypes.MEM) == OzParameterTypes.MEM) || ((pDef.type & OzParameterTypes.CFG) == OzParameterTypes.CFG))
-                {
-                    msgData = PutData(pDef, (OzParamConfig)parm);
-                }
+                msgData = PutData(pDef, (OzParamControl)parm);
             }
-            catch
+            else if (((pDef.type & OzParameterTypes.MEM) == OzParameterTypes.MEM) || ((pDef.type & OzParameterTypes.CFG) == OzParameterTypes.CFG))
             {
-                msgData = 0;
+                msgData = PutData(pDef, (OzParamConfig)parm);
             }
 
             return msgData;
@@ -397,12 +390,13 @@ namespace SelsaLin
         static private ulong PutData(OzCanParameter pDef, OzParamControl cmd)
         {
             ulong msgBits = 0;
+            OzDataTypes dataType = pDef.dataType;
 
-            // A decimal point in the text forces decimal handling. This overwrites dataType on the
-            // shared definition, so later calls on the same definition also see D.
+            // A decimal point in the text forces decimal handling for this value only; the shared
+            // definition keeps its own dataType.
             if (cmd.Value.Contains('.'))
             {
-                pDef.dataType = OzDataTypes.D;
+                dataType = OzDataTypes.D;
             }
 
             // With a list of choices, the encoded value is the number after '~' in the selected
@@ -418,17 +412,18 @@ namespace SelsaLin
                     msgBits = (ulong)cmd.SelectedIndex;
                 }
             }
-            else if ((pDef.dataType == OzDataTypes.SI) || (pDef.dataType == OzDataTypes.S) || (pDef.dataType == OzDataTypes.SL))
+            else if ((dataType == OzDataTypes.SI) || (dataType == OzDataTypes.S) || (dataType == OzDataTypes.SL))
             {
                 // A negative Int32 cast to ulong sign-extends. The mask below then keeps its
                 // two's-complement low bits. For example -1 with length 8 gives 0xFF.
                 msgBits = (ulong)Int32.Parse(cmd.Value);
             }
-            else if ((pDef.dataType == OzDataTypes.U) || (pDef.dataType == OzDataTypes.I) || (pDef.dataType == OzDataTypes.L))
+            else if ((dataType == OzDataTypes.U) || (dataType == OzDataTypes.I) || (dataType == OzDataTypes.L))
             {
-                msgBits = (ulong)Int32.Parse(cmd.Value);
+                // Int64 so that unsigned 32-bit values at or above 2^31 fit.
+                msgBits = (ulong)Int64.Parse(cmd.Value);
             }
-            else if (pDef.dataType == OzDataTypes.D)
+            else if (dataType == OzDataTypes.D)
             {
                 decimal data;
 
@@ -440,9 +435,9 @@ namespace SelsaLin
                 if (data < 0)
                 {
                     // Decimal-to-ulong cast throws on negatives, so these go through Int64. A
-                    // non-integral negative quotient fails Int64.Parse and ends in the catch,
-                    // giving 0.
-                    msgBits = (ulong)Int64.Parse(data.ToString());
+                    // non-integral negative quotient is truncated toward zero, as positive ones
+                    // are.
+                    msgBits = (ulong)(long)data;
                 }
                 else
                 {
