@@ -982,10 +982,8 @@ namespace SelsaLin
                 else if (parm.Type == OzParameterTypes.STATE_AFE_PLL_LOCK)
                 {
                     OzParamMonitor Monitor = (OzParamMonitor)parm;
-                    // LOCKSTATE is read from bit 1 of byte 2 and PHASEGUARD from bit 0, which is
-                    // the reverse of the variable names above. The displayed text follows the bit
-                    // each branch actually tests.
-                    if (phaseguard == 0)
+                    // The PLL lock is bit 0 of byte 2 and the phase order (phase guard) bit 1.
+                    if (lock_state == 0)
                     {
                         Monitor.Value = "Unlocked";
                     }
@@ -999,7 +997,7 @@ namespace SelsaLin
                 else if (parm.Type == OzParameterTypes.STATE_AFE_AB_PHASE_LEAD)
                 {
                     OzParamMonitor Monitor = (OzParamMonitor)parm;
-                    if (lock_state == 0)
+                    if (phaseguard == 0)
                     {
                         Monitor.Value = "AB lags BC";
                     }
@@ -1311,8 +1309,8 @@ namespace SelsaLin
                 msg.length = 4;
                 // The setpoint text is parsed as a signed int, and only its low 16 bits are sent,
                 // low byte first. For example, -100 is 0xFF9C, so data[0] = 0x9C and data[1] =
-                // 0xFF. Text that is not a number makes int.Parse throw, and that exception is not
-                // turned into an Errors value.
+                // 0xFF. Text that is not a number makes int.Parse throw; CommsBus.Send turns that
+                // exception into COMMBUS_SENDFAIL.
                 msg.data[1] = (byte)(int.Parse(parm.Value) >> 8);
                 msg.data[0] = (byte)(int.Parse(parm.Value) & 0x0FF);
             }
