@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using OzCanDriverLib;
 using OzErrorsLib;
 using OzParameterLib;
@@ -125,8 +127,10 @@ namespace SeldaNia.Tests
             OzParamMonitor state = new OzParamMonitor(2) { Type = OzParameterTypes.STATE };
             OzParamFault fault = new OzParamFault(3) { Type = OzParameterTypes.FAULT_SUPPLY_24V_OVER };      // fault bit 0
             OzParamFault warning = new OzParamFault(4) { Type = (OzParameterTypes)0x140 };                  // warning bit 0
+            OzParamMonitor pll = new OzParamMonitor(5) { Type = OzParameterTypes.STATE_AFE_PLL_LOCK };
+            OzParamMonitor lead = new OzParamMonitor(6) { Type = OzParameterTypes.STATE_AFE_AB_PHASE_LEAD };
             CommsProtocol afe = CommsProtocol.GetType(OzProtocolTypes.OZ_CAN_AFE);
-            afe.Init(Host, Target, new List<OzParameter> { dcLink, state, fault, warning });
+            afe.Init(Host, Target, new List<OzParameter> { dcLink, state, fault, warning, pll, lead });
 
             OzProtocolMessage msg = Process(afe, FromTarget(OzCanMessage.IdType.STATUS, 0, 0xBC, 0x02, 0x20, 0x03));
             Assert.Equal("700", dcLink.Value);
@@ -135,6 +139,11 @@ namespace SeldaNia.Tests
 
             Process(afe, FromTarget(OzCanMessage.IdType.STATUS, 4, 0, 3, 4, 0));
             Assert.Equal("On", state.Value);
+
+            // Grid status byte 2: bit 0 is the PLL lock, bit 1 the phase order.
+            Process(afe, FromTarget(OzCanMessage.IdType.STATUS, 3, 50, 0, 1, 100));
+            Assert.Equal("Locked", pll.Value);
+            Assert.Equal("AB lags BC", lead.Value);
 
             Process(afe, FromTarget(OzCanMessage.IdType.STATUS, 5, 1, 0, 0, 0, 1, 0, 0, 0));
             Assert.Equal(OzParamFaultStatus.ERROR, fault.Status);
@@ -202,6 +211,21 @@ namespace SeldaNia.Tests
             AssertAddressed(frame, OzCanMessage.IdType.CMD, 2);
             Assert.Equal(new byte[] { 0x8A, 0x02 }, Payload(frame));
 
+            // A value with a decimal point leaves the layout's data type as the profile has it.
+            string scaled = Path.GetTempFileName();
+            File.WriteAllText(scaled, File.ReadAllText("afe_profile.xml").Replace(
+                "<TYPE>785</TYPE><START_BIT>0</START_BIT><LENGTH>16</LENGTH><DATA_TYPE>0</DATA_TYPE>",
+                "<TYPE>785</TYPE><START_BIT>0</START_BIT><LENGTH>16</LENGTH><DATA_TYPE>0</DATA_TYPE><SCALING>2</SCALING>"));
+            CommsProtocol scaledCan = CommsProtocol.GetType(OzProtocolTypes.OZ_CAN);
+            scaledCan.FileName = scaled;
+            Assert.False(scaledCan.Init(Host, Target, new List<OzParameter> { setpoint }).ErrExists);
+            byte[] before = Payload(Build(scaledCan, OzProtocolMessageTypes.COMMAND, setpoint));
+            setpoint.Value = "650.0";
+            Build(scaledCan, OzProtocolMessageTypes.COMMAND, setpoint);
+            setpoint.Value = "650";
+            Assert.Equal(before, Payload(Build(scaledCan, OzProtocolMessageTypes.COMMAND, setpoint)));
+            File.Delete(scaled);
+
             OzProtocolMessage msg = Process(ozCan, FromTarget(OzCanMessage.IdType.STATUS, 0, 0xBC, 0x02, 0xBC, 0x02));
             OzParamMonitor decoded = (OzParamMonitor)msg.Parameters[0];
             Assert.Equal(dcLink.PID, decoded.PID);
@@ -243,6 +267,46 @@ namespace SeldaNia.Tests
             msg = new OzProtocolMessage();
             msg.ProtocolId = afe.Id + 1000;
             Assert.Equal(OzErrors.PROTOCOL_ID_UNKNOWN, bus.Send(msg).Id);
+
+            CommsBus can = new CommsBus("CAN Channel 1", OzCommTypes.VECTOR_CAN);
+            can.BusSpeed = (int)OzCanBitRate.RATE_500KBS;
+            afe.Init(Host, Target, null);
+            can.Clients.Add(afe);
+            Assert.False(can.Open().ErrExists);
+            try
+            {
+                // Polling with the same variable after an empty read still gets the next frame.
+                msg = new OzProtocolMessage();
+                msg.ProtocolId = afe.Id;
+                msg.MessageType = OzProtocolMessageTypes.CONFIG;
+                msg.Parameters.Add(Config(0x8001, OzParameterTypes.CFG_RD, 0));
+                Assert.False(can.Send(msg).ErrExists);
+                msg = null;
+                bool got = false;
+                DateTime deadline = DateTime.Now.AddSeconds(5);
+                while (!got && DateTime.Now < deadline)
+                {
+                    got = !can.Read(ref msg).ErrExists;
+                    if (!got) Thread.Sleep(10);
+                }
+                Assert.True(got, "no frame read");
+
+                // A setpoint whose text is not a number is refused, not sent as zero.
+                OzParamControl setpoint = new OzParamControl(1) { Type = OzParameterTypes.CMD_AFE_DC_VOLT };
+                CommsProtocol ozCan = CommsProtocol.GetType(OzProtocolTypes.OZ_CAN);
+                ozCan.FileName = "afe_profile.xml";
+                ozCan.Init(Host, Target, new List<OzParameter> { setpoint });
+                can.Clients.Add(ozCan);
+                setpoint.Value = "650 V";
+                msg = new OzProtocolMessage();
+                msg.ProtocolId = ozCan.Id;
+                msg.Parameters.Add(setpoint);
+                Assert.Equal(OzErrors.COMMBUS_SENDFAIL, can.Send(msg).Id);
+            }
+            finally
+            {
+                can.Close();
+            }
         }
     }
 }
