@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using OzErrorsLib;
 using OzParameterLib;
 using SelsaLin;
@@ -115,7 +117,22 @@ namespace SeldaNia.Tests
                 Assert.Equal(parms[i].ToArray(), back[i].ToArray());
                 Assert.Equal(parms[i].Password, back[i].Password);
                 Assert.Equal(parms[i].ShowHex, back[i].ShowHex);
+                Assert.Equal(parms[i].Display, back[i].Display);
             }
+
+            // On a system with a comma decimal separator the file is written and read back too.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.False(ConfigFileHandler.Write(file, parms).ErrExists);
+                Assert.False(ConfigFileHandler.Read(file, ref back).ErrExists);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(parms[1].ToArray(), back[1].ToArray());
         }
 
         [Fact]

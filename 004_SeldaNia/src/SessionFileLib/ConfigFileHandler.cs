@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using OzParameterLib;
 using OzErrorsLib;
 using System.IO;
@@ -36,14 +37,15 @@ namespace SessionFileLib
                         lineCnt++;
                         line = sr.ReadLine();
                         int intTemp;
+                        uint uintTemp;
                         float temp;
                         // if the line starts with a digit attempt to parse
                         if (line.Trim().Length > 0 && float.TryParse(line.Substring(0, 1), out temp))
                         {
                             fields = line.Split(',');
-                            // At least 10 fields pass this check, but field 10 is read below, so a
-                            // record needs 11 fields or indexing throws.
-                            if (fields.Length >= 10)
+                            // Fields 0 to 10 are required; a shorter record is reported as
+                            // missing fields.
+                            if (fields.Length >= 11)
                             {
                                 // Any failure throws and ends the whole read at the first bad
                                 // line; records already added stay in parms.
@@ -60,19 +62,19 @@ namespace SessionFileLib
                                 parm.Units = fields[4].Trim();
                                 // The value in field 5 seeds both NewValue and TargetValue, so a
                                 // freshly loaded parameter shows no pending change.
-                                if (float.TryParse(fields[5].Trim(), out temp))
+                                if (float.TryParse(fields[5].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out temp))
                                     parm.NewValue = parm.TargetValue = temp;
                                 else
                                     throw new Exception("Invalid Value (5) on line " + lineCnt.ToString());
-                                if (float.TryParse(fields[6].Trim(), out temp))
+                                if (float.TryParse(fields[6].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out temp))
                                     parm.DefaultValue = temp;
                                 else
                                     throw new Exception("Invalid Default Value (6) on line " + lineCnt.ToString());
-                                if (float.TryParse(fields[7].Trim(), out temp))
+                                if (float.TryParse(fields[7].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out temp))
                                     parm.MinValue = temp;
                                 else
                                     throw new Exception("Invalid Min Value (7) on line " + lineCnt.ToString());
-                                if (float.TryParse(fields[8].Trim(), out temp))
+                                if (float.TryParse(fields[8].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out temp))
                                     parm.MaxValue = temp;
                                 else
                                     throw new Exception("Invalid Max Value (8) on line " + lineCnt.ToString());
@@ -80,14 +82,19 @@ namespace SessionFileLib
                                     parm.AccessLevel = (OzAccessLevel)intTemp;
                                 else
                                     throw new Exception("Invalid Access Level (9) on line " + lineCnt.ToString());
-                                if (int.TryParse(fields[10].Trim(), out intTemp))
-                                    parm.Password = (uint)intTemp;
+                                if (uint.TryParse(fields[10].Trim(), out uintTemp))
+                                    parm.Password = uintTemp;
                                 else
                                     throw new Exception("Invalid Password (10) on line " + lineCnt.ToString());
-                                if (int.TryParse(fields[10].Trim(), out intTemp))
-                                    parm.Display = (OzConfigDisplay)intTemp;
-                                else
-                                    throw new Exception("Invalid Display (10) on line " + lineCnt.ToString());
+                                // Field 12 is optional; when absent Display keeps the
+                                // OzParamConfig default.
+                                if (fields.Length >= 13)
+                                {
+                                    if (int.TryParse(fields[12].Trim(), out intTemp))
+                                        parm.Display = (OzConfigDisplay)intTemp;
+                                    else
+                                        throw new Exception("Invalid Display (12) on line " + lineCnt.ToString());
+                                }
                                 // Field 11 is optional; when absent ShowHex keeps the
                                 // OzParamConfig default. Accepts true/false in any case, or 1/0.
                                 if (fields.Length >= 12)
@@ -143,10 +150,10 @@ namespace SessionFileLib
                         fields[2] = parm.Name;
                         fields[3] = parm.Description;
                         fields[4] = parm.Units;
-                        fields[5] = parm.NewValue.ToString();
-                        fields[6] = parm.DefaultValue.ToString();
-                        fields[7] = parm.MinValue.ToString();
-                        fields[8] = parm.MaxValue.ToString();
+                        fields[5] = parm.NewValue.ToString(CultureInfo.InvariantCulture);
+                        fields[6] = parm.DefaultValue.ToString(CultureInfo.InvariantCulture);
+                        fields[7] = parm.MinValue.ToString(CultureInfo.InvariantCulture);
+                        fields[8] = parm.MaxValue.ToString(CultureInfo.InvariantCulture);
                         fields[9] = ((int)parm.AccessLevel).ToString();
                         fields[10] = parm.Password.ToString();
                         fields[11] = parm.ShowHex.ToString();
