@@ -33,9 +33,9 @@ namespace SessionFileLib
         /// <summary>
         /// Rebuilds one TargetDescriptor per TARGET element. The ref list is replaced up front, so
         /// the caller's previous list is dropped even when loading fails. A target is added only
-        /// when every load step for it returned no error. Later targets are still tried after one
-        /// fails, and the Errors returned are those of the last target processed. If there are no
-        /// TARGET elements, the result is an empty list with no error.
+        /// when every load step for it returned no error. Loading stops at the first target that
+        /// fails, and its Errors are returned. If there are no TARGET elements, the result is an
+        /// empty list with no error.
         /// </summary>
         public static Errors Open(string fileName, ref List<TargetDescriptor> targets)
         {
@@ -94,6 +94,9 @@ namespace SessionFileLib
                             }
                         }
                     }
+
+                    if (errs.ErrExists)
+                        break;
                 }
             }
             catch (Exception e) {
@@ -161,9 +164,8 @@ namespace SessionFileLib
 
         /// <summary>
         /// Scans the session file for a BUS element whose TYPE equals busType and copies it into
-        /// the ref bus. The ref bus is overwritten for every BUS examined, not only the matching
-        /// one. So when nothing matches, the caller gets the last bus read, and the returned Errors
-        /// is still empty.
+        /// the ref bus. When nothing matches, the ref bus is left as the caller passed it, and the
+        /// returned Errors is still empty.
         /// </summary>
         public static Errors GetBusSettings(string fileName, OzCommTypes busType, ref CommsBus bus)
         {
@@ -251,15 +253,16 @@ namespace SessionFileLib
 
                                 // The bus is rebuilt with the TYPE that was read, because the
                                 // temporary bus had to be created before the type was known.
-                                bus = new CommsBus(tmpBus.BusName, type);
-                                bus.BusSettings = tmpBus.BusSettings;
-                                bus.BusSpeed = tmpBus.BusSpeed;
+                                CommsBus found = new CommsBus(tmpBus.BusName, type);
+                                found.BusSettings = tmpBus.BusSettings;
+                                found.BusSpeed = tmpBus.BusSpeed;
 
                                 foreach (CommsProtocol cp in tmpBus.Clients) {
-                                    bus.Clients.Add(cp);
+                                    found.Clients.Add(cp);
                                 }
 
-                                if (bus.BusType == busType) {
+                                if (found.BusType == busType) {
+                                    bus = found;
                                     return errs;
                                 }
                             }
