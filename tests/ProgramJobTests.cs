@@ -420,6 +420,19 @@ namespace SeldaNia.Tests
                 Assert.True(run.Dash().Visible);
                 Assert.Equal(0x12u, run.Config().Password);
                 Assert.Equal("100", Convert.ToString(run.ConfigRow(0x8002).Cells[((DataGridViewColumn)ProgramRun.Get(run.Config(), "dgColDefault")).Index].Value));
+
+                // With no last session stored, the program starts without a session and File ›
+                // Save has nothing to save.
+                object settings = typeof(MainForm).Assembly.GetType("SeldaNia.Properties.Settings").GetProperty("Default").GetValue(null);
+                PropertyInfo last = settings.GetType().GetProperty("LastSessionFile");
+                object stored = last.GetValue(settings);
+                last.SetValue(settings, null);
+                using (MainForm bare = new MainForm())
+                {
+                    bare.Show();
+                    ProgramRun.Click(bare, "mnuFileSave_Click");
+                }
+                last.SetValue(settings, stored);
             }
         }
     

@@ -637,8 +637,8 @@ namespace SeldaNia
         {
 
             // A session stored under the name "Last_Session.ses" is never remembered as the last
-            // file.
-            if (!mySessionFile.Contains("Last_Session.ses"))
+            // file. With no session (null setting) the stored setting is kept.
+            if (mySessionFile != null && !mySessionFile.Contains("Last_Session.ses"))
             {
                 Settings.Default.LastSessionFile = mySessionFile;
             }
@@ -725,8 +725,8 @@ namespace SeldaNia
         private void mnuFileSave_Click(object sender, EventArgs e)
         {
             // A file named "Last_Session.ses" is never overwritten by Save. It goes through the
-            // Save As dialog instead.
-            if (mySessionFile.Contains("Last_Session.ses"))
+            // Save As dialog instead, as is a missing session file name.
+            if (mySessionFile == null || mySessionFile.Contains("Last_Session.ses"))
             {
                 SaveSession(null);
             }
