@@ -1016,6 +1016,8 @@ namespace SeldaNia
             }
 
             //Then we delete
+            // Raised so the target's windows are closed for good instead of only hidden.
+            ParentClosingEvent = true;
             DeleteDashWin(index);
 
             DeleteConfigWin(index);
@@ -1029,6 +1031,7 @@ namespace SeldaNia
                     myTargets[index].monitors.RemoveAt(i);
                 }
             }
+            ParentClosingEvent = false;
             
             foreach(ToolStripDropDownButton tsbi in mnuViewMonitor.DropDownItems)
             {
@@ -1153,9 +1156,9 @@ namespace SeldaNia
                 return;
             }
 
-            // The config form is hidden, not closed, while the dashboard in DeleteDashWin is
-            // closed.
-            myTargets[index].config.Hide();
+            // Closed like the dashboard in DeleteDashWin. DeleteTargetWindows raises
+            // ParentClosingEvent around both, so they are disposed, not only hidden.
+            myTargets[index].config.Close();
 
             mnuViewConfig.DropDownItems.RemoveAt(index);
             tbsTarCfg.DropDownItems.RemoveAt(index);

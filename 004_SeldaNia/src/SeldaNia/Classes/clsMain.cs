@@ -62,8 +62,9 @@ namespace SeldaNia.Classes
                 MessageBox.Show(errorString, "Lorrario Corp", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 // If the failure came before the main form was created, g_MainForm is still null
-                // and this call throws.
-                clsGlobal.g_MainForm.Close();
+                // and there is nothing to close.
+                if (clsGlobal.g_MainForm != null)
+                    clsGlobal.g_MainForm.Close();
             }
 
         }

@@ -51,7 +51,7 @@ namespace SeldaNia.Forms
 
             // With no product list loaded, the dialog is never shown.
             if (SessionFileLib.ProductFileHandler.Products == null)
-                return response;
+                return null;
             
             // Moves the caret to the end so the file name, not the start of a long path, shows in
             // the narrow box.
@@ -70,6 +70,8 @@ namespace SeldaNia.Forms
             // returns null.
             response = null;
             myLoadBox.ShowDialog();
+            // A closed modal dialog is only hidden, so it is released here.
+            myLoadBox.Dispose();
 
             return response;
         }

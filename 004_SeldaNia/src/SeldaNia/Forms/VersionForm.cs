@@ -39,8 +39,8 @@ namespace SeldaNia.Forms
         private System.Windows.Forms.Label lblHwRev;
         private System.Windows.Forms.Label lblHw;
         /// <summary>
-        /// Holds the instance built by the most recent static Show call. The OK handler disposes
-        /// whatever this field refers to.
+        /// Holds the instance built by the most recent static Show call. The OK handler closes
+        /// whatever this field refers to, and Show disposes it once the dialog returns.
         /// </summary>
         private static VersionForm m_VersionForm;
         #endregion form vars
@@ -300,6 +300,7 @@ namespace SeldaNia.Forms
             
             // Show the form diological
             m_VersionForm.ShowDialog();
+            m_VersionForm.Dispose();
         }
 
         /// <summary>
