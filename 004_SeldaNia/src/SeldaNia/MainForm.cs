@@ -637,8 +637,8 @@ namespace SeldaNia
         {
 
             // A session stored under the name "Last_Session.ses" is never remembered as the last
-            // file.
-            if (!mySessionFile.Contains("Last_Session.ses"))
+            // file. With no session (null setting) the stored setting is kept.
+            if (mySessionFile != null && !mySessionFile.Contains("Last_Session.ses"))
             {
                 Settings.Default.LastSessionFile = mySessionFile;
             }
@@ -725,8 +725,8 @@ namespace SeldaNia
         private void mnuFileSave_Click(object sender, EventArgs e)
         {
             // A file named "Last_Session.ses" is never overwritten by Save. It goes through the
-            // Save As dialog instead.
-            if (mySessionFile.Contains("Last_Session.ses"))
+            // Save As dialog instead, as is a missing session file name.
+            if (mySessionFile == null || mySessionFile.Contains("Last_Session.ses"))
             {
                 SaveSession(null);
             }
@@ -1016,6 +1016,8 @@ namespace SeldaNia
             }
 
             //Then we delete
+            // Raised so the target's windows are closed for good instead of only hidden.
+            ParentClosingEvent = true;
             DeleteDashWin(index);
 
             DeleteConfigWin(index);
@@ -1029,6 +1031,7 @@ namespace SeldaNia
                     myTargets[index].monitors.RemoveAt(i);
                 }
             }
+            ParentClosingEvent = false;
             
             foreach(ToolStripDropDownButton tsbi in mnuViewMonitor.DropDownItems)
             {
@@ -1153,9 +1156,9 @@ namespace SeldaNia
                 return;
             }
 
-            // The config form is hidden, not closed, while the dashboard in DeleteDashWin is
-            // closed.
-            myTargets[index].config.Hide();
+            // Closed like the dashboard in DeleteDashWin. DeleteTargetWindows raises
+            // ParentClosingEvent around both, so they are disposed, not only hidden.
+            myTargets[index].config.Close();
 
             mnuViewConfig.DropDownItems.RemoveAt(index);
             tbsTarCfg.DropDownItems.RemoveAt(index);
