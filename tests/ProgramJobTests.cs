@@ -269,12 +269,52 @@ namespace SeldaNia.Tests
                 Assert.Equal("Locked", run.Monitor("PLL Lock").DataValue);
                 Assert.Equal("400", run.Monitor("Line Volt AB").DataValue);
 
+                // A slow data handler makes receive ticks overlap; the busses are still read one
+                // tick at a time.
+                int inside = 0, most = 0;
+                CommsStack.EventHandler slow = delegate
+                {
+                    most = Math.Max(most, Interlocked.Increment(ref inside));
+                    Thread.Sleep(150);
+                    Interlocked.Decrement(ref inside);
+                };
+                clsGlobal.g_CommsManager.DataReceived += slow;
+                ProgramRun.Pump(1500);
+                clsGlobal.g_CommsManager.DataReceived -= slow;
+                Assert.Equal(1, most);
+
                 ProgramRun.Click(run.Main, "mnuConDis_Click");
                 Assert.Equal("Disconnected", run.Status);
                 run.Connect();
 
                 // File › Exit, then Cancel at the save prompt, leaves the target connected.
                 ProgramRun.Modal(() => ProgramRun.Click(run.Main, "mnuFileExit_Click"), ProgramRun.Answer("Cancel"));
+                run.Send("DC Voltage Setpoint", 690);
+                Assert.True(ProgramRun.WaitFor(() => run.Monitor("DC Voltage Ref").DataValue == "690"));
+                run.Send("DC Voltage Setpoint", 700);
+            }
+        }
+
+        [Fact]
+        public void DisconnectingOneTargetKeepsTheOtherChannelRead()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job_two_channels.ses");
+            using (ProgramRun run = new ProgramRun())
+            {
+                // The shipped session with a second target whose tab selects CAN Channel 2.
+                string ses = System.IO.File.ReadAllText("afe_default.ses");
+                int bus = ses.IndexOf("<BUS>"), target = ses.IndexOf("<TARGET>"), end = ses.IndexOf("</TARGETS>");
+                string bus2 = ses.Substring(bus, ses.IndexOf("</BUS>") + 6 - bus).Replace("Channel 1", "Channel 2");
+                string second = ses.Substring(target, end - target).Replace("AFE 1", "AFE 2")
+                    .Replace("<SEL_BUS>0", "<SEL_BUS>1").Replace("</BUS>", "</BUS>" + bus2);
+                System.IO.File.WriteAllText(file, ses.Insert(end, second));
+                ProgramRun.Call(run.Main, "OpenSession", file);
+                ProgramRun.Pump(300);
+                UCComms tab = run.Comms.myTargets[1];
+                Assert.Equal("CAN Channel 2", tab.GetBus(tab.SelectedBusIndex).BusName);
+
+                run.Connect();
+                ProgramRun.Click(tab, "bDisconnect_Click");
                 run.Send("DC Voltage Setpoint", 690);
                 Assert.True(ProgramRun.WaitFor(() => run.Monitor("DC Voltage Ref").DataValue == "690"));
                 run.Send("DC Voltage Setpoint", 700);

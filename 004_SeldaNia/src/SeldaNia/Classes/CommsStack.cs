@@ -281,7 +281,7 @@ namespace SeldaNia.Classes
         public Errors CloseBus(string busName)
         {
             clsGlobal.g_DebugLog.WriteLine("Closing " + busName);
-            // This stops polling for every bus, not only the one being closed.
+            // Polling stops while the bus closes and starts again below if another bus is open.
             myRxTimer.Stop();
 
             Errors retStatus = new Errors();
@@ -297,6 +297,9 @@ namespace SeldaNia.Classes
                         return retStatus;
                 }
             }
+            foreach (CommsBus it in myBusses)
+                if (it.IsOpen)
+                    myRxTimer.Start();
             return retStatus;
         }
 
@@ -325,8 +328,8 @@ namespace SeldaNia.Classes
                             break;
                         }
                     }
-                    // Removing the last client closes the bus, which also stops polling for all
-                    // busses.
+                    // Removing the last client closes the bus; the other open busses are still
+                    // polled.
                     if (it.Clients.Count == 0)
                         retStatus = CloseBus(it.BusName);
                 }
@@ -378,9 +381,20 @@ namespace SeldaNia.Classes
         /// </summary>
         public void Process()
         {
-            for(int i = 0; i < myBusses.Count; i ++)                  
+            // A tick that overlaps a slow one, or comes while a bus is added or opened (those
+            // methods lock this stack), is skipped; the next tick reads the busses.
+            if (!Monitor.TryEnter(this))
+                return;
+            try
             {
-                ProcessBus(myBusses[i]);
+                for(int i = 0; i < myBusses.Count; i ++)                  
+                {
+                    ProcessBus(myBusses[i]);
+                }
+            }
+            finally
+            {
+                Monitor.Exit(this);
             }
         }
 
