@@ -666,7 +666,7 @@ namespace SeldaNia
                 CommsProtocol prot = bus.Clients[i];
 
                 // Send to comms manager for initialization
-                err = clsGlobal.g_CommsManager.AddProtocol(prot);
+                err = clsGlobal.g_CommsManager.AddProtocol(ref prot);
                 // PROTOCOL_IN_USE is accepted as success. Any other error stops the work at once
                 // and is reported through Result.
                 if (err.Id != OzErrors.NONE && err.Id != OzErrors.PROTOCOL_IN_USE)

@@ -149,7 +149,7 @@ namespace SeldaNia.Classes
         /// </summary>
         /// <param name="protocol"></param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-        public Errors AddProtocol(CommsProtocol protocol)
+        public Errors AddProtocol(ref CommsProtocol protocol)
         {
             CommsBus bus = null;
             Errors retStatus = new Errors();
@@ -181,8 +181,8 @@ namespace SeldaNia.Classes
                 if (p.ProtocolType == protocol.ProtocolType && p.TargetId == protocol.TargetId)
                 {
                     protocol = p;
-                    // A protocol matches on type and target, not on Id. The stored protocol's Id
-                    // is reported.
+                    // A protocol matches on type and target, not on Id. The caller gets the stored
+                    // protocol back, and its Id is reported.
                     return new Errors(OzErrors.PROTOCOL_ALREADY_CONFIGURED, "Id: " + p.Id.ToString());
                 }
             }
