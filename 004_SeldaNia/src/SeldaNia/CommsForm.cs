@@ -98,9 +98,9 @@ namespace SeldaNia
         /// </summary>
         ~CommsForm()
         {
-            // The finalizer calls Dispose directly, so Dispose(bool) can run on the finalizer
-            // thread as well as on close.
-            Dispose();
+            // On the finalizer thread only the base form's own release runs; controls, the id
+            // count and the singleton are left alone.
+            Dispose(false);
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace SeldaNia
         protected override void Dispose(bool disposing)
         {
             // Decrement static id count
-            if (--lastId < 0)
+            if (disposing && --lastId < 0)
             {
                 lastId = 0;
             }
@@ -144,7 +144,8 @@ namespace SeldaNia
             base.Dispose(disposing);
             
             // Clearing the singleton makes the next GetChildInstance build a fresh form.
-            m_CommsForm = null;
+            if (disposing)
+                m_CommsForm = null;
         }
         
         // Event handling for new tab created by user
@@ -300,16 +301,18 @@ namespace SeldaNia
             // Set the comms status to indicate no boot load connected
 
             OzCommmsStatus tmpStatus = SelsaLin.OzCommmsStatus.DISCONNECTED;
-            // This reports DISCONNECTED only when some target is not in the DISCONNECTED state.
-            // With no targets, the status is left unchanged.
+            // This reports DISCONNECTED only when every target is in the DISCONNECTED state.
+            // With no targets, or with a target connected, the status is left unchanged.
             foreach (UCComms uc in myTargets)
             {
                 if (uc.IsConnected != OzCommmsStatus.DISCONNECTED)
                 {
-                    clsGlobal.g_MainForm.SetConnectionStatus(tmpStatus);
+                    tmpStatus = uc.IsConnected;
                     break;
                 }
             }
+            if (myTargets.Count > 0 && tmpStatus == OzCommmsStatus.DISCONNECTED)
+                clsGlobal.g_MainForm.SetConnectionStatus(tmpStatus);
         }
 
         /// <summary>
@@ -398,14 +401,16 @@ namespace SeldaNia
             this.Update();
 
             // Handle tab name duplications
-            foreach(TabPage tab in tabDevs.TabPages)
+            int next = tabDevs.TabCount + 1;
+            for (int i = 0; i < tabDevs.TabPages.Count; i++)
             {
-                if (tab.Text == tabName)
+                if (tabDevs.TabPages[i].Text == tabName)
                 {
-                    // This handles a single clash only. For example, if the tabs are "Device 1"
-                    // and "Device 3" after a delete, a new tab becomes "Device 3" and is then
-                    // renamed "Device 4". The new name is not checked again.
-                    tabName = "Device " + (tabDevs.TabCount + 2).ToString();
+                    // The number goes up and every tab is checked again. For example, if the tabs
+                    // are "Device 1" and "Device 3" after a delete, a new tab becomes "Device 3"
+                    // and is then renamed "Device 4".
+                    tabName = "Device " + (++next).ToString();
+                    i = -1;
                 }
             }
 
@@ -702,15 +707,15 @@ namespace SeldaNia
         /// </summary>
         private void bgConnect_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Get the function inputs
-            object[] ErrorArgs = (object[])e.Result;
-            // Result is always the two-item array from DoWork. An exception thrown inside DoWork
-            // leaves Result unreadable and throws here, outside the try.
-            CommsBus bus = (CommsBus)ErrorArgs[0];
-            Errors err = (Errors)ErrorArgs[1];
-            
             try
             {
+                // Get the function inputs
+                object[] ErrorArgs = (object[])e.Result;
+                // Result is always the two-item array from DoWork. An exception thrown inside
+                // DoWork leaves Result unreadable and throws here, into the catch below.
+                CommsBus bus = (CommsBus)ErrorArgs[0];
+                Errors err = (Errors)ErrorArgs[1];
+
                 UCComms uc = null;
                 // find the uc with the target selection
                 for(int ucc = 0;ucc < myTargets.Count;ucc++)
