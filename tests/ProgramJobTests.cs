@@ -271,7 +271,17 @@ namespace SeldaNia.Tests
 
                 ProgramRun.Click(run.Main, "mnuConDis_Click");
                 Assert.Equal("Disconnected", run.Status);
+                // Connect again before the config window's stop has finished: its replies still show.
+                ProgramRun.Click(run.Main, "mnuConCon_Click");
+                run.EditConfig(0x8002, "120");
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "120"));
+                // Disconnect, connect and disconnect before that stop has finished.
+                ProgramRun.Click(run.Main, "mnuConDis_Click");
+                ProgramRun.Click(run.Main, "mnuConCon_Click");
+                ProgramRun.Click(run.Main, "mnuConDis_Click");
                 run.Connect();
+                run.EditConfig(0x8002, "100");
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
 
                 // File › Exit, then Cancel at the save prompt, leaves the target connected.
                 ProgramRun.Modal(() => ProgramRun.Click(run.Main, "mnuFileExit_Click"), ProgramRun.Answer("Cancel"));
@@ -443,11 +453,12 @@ namespace SeldaNia.Tests
                 ((RadioButton)ProgramRun.Get(cfg, "rbShowFilter")).Checked = true;
                 ((TextBox)ProgramRun.Get(cfg, "txtShowFilter")).Text = "Mask";
                 Assert.Equal(2, grid.Rows.Cast<DataGridViewRow>().Count(r => r.Visible));
+
+                // Rows shown again while connected and in hex are read from the target.
+                run.Connect();
                 ((TextBox)ProgramRun.Get(cfg, "txtShowFilter")).Text = "";
                 Assert.Equal(6, grid.Rows.Cast<DataGridViewRow>().Count(r => r.Visible));
-
-                run.Connect();
-                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) != ""));
+                Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "100"));
                 run.EditConfig(0x8002, "120");
                 Assert.True(ProgramRun.WaitFor(() => run.TargetValue(0x8002) == "120"));
                 List<string> box = ProgramRun.Modal(() =>
@@ -483,6 +494,8 @@ namespace SeldaNia.Tests
                 Assert.Equal(2, run.Targets.Count);
                 Assert.Equal(new[] { "AFE 1", "Device 2" }, run.Entries("mnuViewDash"));
                 Assert.Equal(new[] { "All", "AFE 1", "Device 2" }, run.Entries("tbsStop"));
+                // Select/Deselect All on the new target's still empty parameter list.
+                ((CheckBox)ProgramRun.Get(run.Config(1), "cbSelect")).Checked = false;
 
                 UCComms tab = run.Comms.myTargets[1];
                 ((ComboBox)ProgramRun.Get(tab, "cbProdId")).SelectedIndex = 0;

@@ -60,7 +60,7 @@ namespace SeldaNia
         /// </summary>
         ~ConfigForm()
         {
-            this.Dispose();
+            this.Dispose(false);
         }
 
 
@@ -104,12 +104,15 @@ namespace SeldaNia
 
         protected override void Dispose(bool disposing)
         {
-            if (--lastId < 0)
+            if (disposing)
             {
-                lastId = 0;
+                if (--lastId < 0)
+                {
+                    lastId = 0;
+                }
+                // The timer is stopped first, so no tick runs GetParameters on a cleared queue.
+                tmrUpdate.Stop();
             }
-            // The timer is stopped first, so no tick runs GetParameters on a cleared queue.
-            tmrUpdate.Stop();
             if (toBeUpdated != null)
             {
                 toBeUpdated.Clear();
@@ -464,7 +467,10 @@ namespace SeldaNia
                     SetItemState(i, visible);
                 }
                 cbList.Tag = "user";
-                SetItemState(i, visible);
+                if (i < cbList.Items.Count)
+                {
+                    SetItemState(i, visible);
+                }
                 // Changing the selection by hand switches to custom mode.
                 rbCustom.Checked = true;
             }
@@ -559,7 +565,7 @@ namespace SeldaNia
             foreach (DataGridViewRow v in dgvConfig.Rows)
             {
                 // The ID cell may hold hex or decimal text, so both forms of the PID are compared.
-                if ((v.Cells[dgColId.Index].Value.ToString().ToLower() == pid.ToLower()) || (v.Cells[dgColId.Index].Value.ToString().ToLower() == pidStr.ToLower()))
+                if ((v.Cells[dgColId.Index].Value.ToString().ToLower() == pid.ToLower()) || (HexStringToObject(v.Cells[dgColId.Index].Value.ToString()).ToString() == pidStr))
                 {
                     // Rows whose Access column lacks "R" are never requested.
                     if (v.Cells[dgColAccess.Index].Value.ToString().ToUpper().Contains("R"))
@@ -1229,8 +1235,11 @@ namespace SeldaNia
                 isEnabled = false;		 
                 // Stopping finishes in the background. The worker waits until the queue is empty,
                 // and the timer is stopped only after that. The timer keeps draining the queue
-                // meanwhile.
-                bgStop.RunWorkerAsync();                
+                // meanwhile. A worker still busy from an earlier Stop does this job.
+                if (!bgStop.IsBusy)
+                {
+                    bgStop.RunWorkerAsync();
+                }                
             }
             else
             {
@@ -1264,7 +1273,11 @@ namespace SeldaNia
 
         private void bgStop_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            tmrUpdate.Stop();
+            // A Start since the Stop keeps the timer running.
+            if (!isEnabled)
+            {
+                tmrUpdate.Stop();
+            }
         }
 
 		private object HexStringToObject(OzDataTypes myType, string hex)
