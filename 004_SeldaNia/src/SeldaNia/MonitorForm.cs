@@ -31,7 +31,7 @@ namespace SeldaNia
         }
         ~MonitorForm()
         {
-            this.Dispose();
+            this.Dispose(false);
         }
         /// <summary>
         /// Returns the cached window, building a new one only when none exists yet or the last one
@@ -69,9 +69,10 @@ namespace SeldaNia
         protected override void Dispose(bool disposing)
         {
             // The counter is clamped at zero so repeated disposal cannot push it negative.
-            if (--lastId < 0)
+            if (disposing && --lastId < 0)
                 lastId = 0;
-            myMonitors.Clear();
+            if (myMonitors != null)
+                myMonitors.Clear();
             // After disposal the list is null, so handlers running later must not touch
             // myMonitors.
             myMonitors = null;
@@ -114,7 +115,8 @@ namespace SeldaNia
             set {
                 // Text.Replace swaps every occurrence of the old name, so a device name that also
                 // appears inside the monitor name is changed there too.
-                Text = Text.Replace(m_DeviceName, value);
+                if (m_DeviceName.Length > 0)
+                    Text = Text.Replace(m_DeviceName, value);
                 m_DeviceName = value; }
         }
         public string MonitorName
@@ -122,7 +124,8 @@ namespace SeldaNia
             get { return m_MonitorName; }
             set
             {
-                Text = Text.Replace(m_MonitorName, value);
+                if (m_MonitorName.Length > 0)
+                    Text = Text.Replace(m_MonitorName, value);
                 m_MonitorName = value;
             }
         }
