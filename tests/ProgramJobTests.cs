@@ -560,6 +560,10 @@ namespace SeldaNia.Tests
                 ProgramRun.Pump(300);
                 Assert.Equal("PF", run.Monitor("PF").DataName);
                 Assert.Equal(new[] { "Stop~0", "Start~1" }, run.Control("Power").Parameter.Values);
+
+                // A number control left without a minimum keeps its value within 0..100.
+                ProgramRun.Modal(() => ProgramRun.Call(run.Dash(), "OpenBuilder"), Build("Control", OzParameterTypes.CMD_AFE_DC_VOLT, "Vset", "50"));
+                Assert.Equal("50", run.Control("Vset").Parameter.Value);
             }
         }
     

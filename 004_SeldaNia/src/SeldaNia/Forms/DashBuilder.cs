@@ -306,7 +306,7 @@ namespace SeldaNia.Forms
             }
             else
             {
-                parm.MinimumValue = 100;
+                parm.MinimumValue = 0;
             }
 
             parm.DecimalPlaces = (int)udDec.Value;

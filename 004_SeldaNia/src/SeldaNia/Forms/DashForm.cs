@@ -126,7 +126,7 @@ namespace SeldaNia.Forms
         // Destructor
         ~DashForm()
 		{
-			Dispose();
+			Dispose(false);
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace SeldaNia.Forms
             try
             {
                 //Decrement the ID counter so no ids are skipped
-                if (--lastId < 0)
+                if (disposing && --lastId < 0)
                     lastId = 0;
 
                 if(toBeUpdated != null)
@@ -1185,6 +1185,7 @@ namespace SeldaNia.Forms
                 }
                 
             }
+            frm.Dispose();
         }
     }
 }
