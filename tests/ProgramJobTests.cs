@@ -500,6 +500,23 @@ namespace SeldaNia.Tests
                 Assert.Equal("AFE 11", run.Dash(0).TargetName);
                 Assert.Equal(new[] { "All", "AFE 11" }, run.Entries("tbsStop"));
                 Assert.Equal(new[] { "AFE 11" }, run.Entries("mnuViewDash"));
+
+                // Id text that is not a number yet leaves the protocol's ids as they were.
+                tab = run.Comms.myTargets[0];
+                ((TextBox)ProgramRun.Get(tab, "txtTarId")).Text = "0xG";
+                ((TextBox)ProgramRun.Get(tab, "txtSource")).Text = "-";
+                Assert.Equal(1, tab.GetProtocol(tab.SelectedBusIndex, tab.SelProtocolIndex).TargetId);
+
+                // Choosing a channel with fewer protocols than the one shown picks one it has.
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job_two_busses.ses");
+                System.IO.File.WriteAllText(file, System.IO.File.ReadAllText("afe_default.ses").Replace("</BUS>", "</BUS><BUS><NAME>CAN Channel 2</NAME><TYPE>1</TYPE><SPEED>4</SPEED><SETTINGS />" +
+                    "<PROTOCOL><TYPE>2</TYPE><TARGETID>3</TARGETID><SOURCEID>0</SOURCEID></PROTOCOL></BUS>"));
+                ProgramRun.Call(run.Main, "OpenSession", file);
+                ProgramRun.Pump(300);
+                tab = run.Comms.myTargets[0];
+                ((ComboBox)ProgramRun.Get(tab, "cbProtocol")).SelectedIndex = 1;
+                ((ComboBox)ProgramRun.Get(tab, "cbBus")).SelectedIndex = 1;
+                Assert.Equal("3", tab.TargetId);
             }
         }
     

@@ -223,7 +223,7 @@ namespace SeldaNia
         /// Normalises an id typed in the boxes to a decimal string. Any 'x' or 'X' marks the text
         /// as hex: "0x1F" becomes "31", and a bare "0x" becomes "0". Text with no 'x' is returned
         /// unchanged and read as decimal later, so "10" means ten, not sixteen. Empty text gives
-        /// "0". Non-hex digits after an 'x' make int.Parse throw.
+        /// "0". Text that is not hex after an 'x' is returned as typed, so it does not parse later.
         /// </summary>
         private string GetId(string origId)
         {
@@ -240,7 +240,15 @@ namespace SeldaNia
                 }
                 else
                 {
-                    strId = int.Parse(strId, System.Globalization.NumberStyles.HexNumber).ToString();
+                    int hexId;
+                    if (int.TryParse(strId, System.Globalization.NumberStyles.HexNumber, null, out hexId))
+                    {
+                        strId = hexId.ToString();
+                    }
+                    else
+                    {
+                        strId = origId;
+                    }
                 }
             }
             if (strId.Length == 0)
@@ -568,7 +576,7 @@ namespace SeldaNia
 
         /// <summary>
         /// Rebuilds the protocol list, ids and baud list for the selected bus. The protocol index
-        /// is kept across busses, so the new bus must have at least that many clients. With no
+        /// is kept across busses, or the last client is chosen where the new bus has fewer. With no
         /// busses everything is disabled and cleared. The warning box appears only while the panel
         /// is visible, so filling the panel before it is shown does not pop it up.
         /// </summary>
@@ -603,6 +611,10 @@ namespace SeldaNia
                 {
                     this.cbProtocol.Items.Add(prot.ProtocolType.ToDescription());
                 }
+                if (protInd >= myBusses[busInd].Clients.Count)
+                {
+                    protInd = myBusses[busInd].Clients.Count - 1;
+                }
                 cbProtocol.SelectedIndex = protInd;
                 if (myBusses[busInd].Clients.Count > 0)
                 {
@@ -612,7 +624,7 @@ namespace SeldaNia
                 else
                 {
                     // Placeholder ids shown when the bus has no clients. Nothing is stored, and
-                    // the text handlers then look up Clients[0].
+                    // the text handlers skip a bus with no client at the selected position.
                     this.txtTarId.Text = "0x01";
                     this.txtSource.Text = "0x00";
                 }
@@ -669,16 +681,21 @@ namespace SeldaNia
         /// <summary>
         /// Runs for every text change, including ids written by BusChanged or the protocol
         /// handlers. Comparing with the stored value means only a real edit re-initialises the
-        /// client. Typing "0x" first gives "0", and a non-hex character throws from GetId.
+        /// client. Typing "0x" first gives "0", and text that is not a number leaves the client
+        /// as it was.
         /// </summary>
         private void txtTarId_TextChanged(object sender, EventArgs e)
         {
             int protInd = SelProtocolIndex < 0 ? 0 : SelProtocolIndex;
             int busInd = SelectedBusIndex < 0 ? 0 : SelectedBusIndex;
-            int tarId = int.Parse(TargetId);
+            int tarId, srcId;
+            if (protInd >= myBusses[busInd].Clients.Count || !int.TryParse(TargetId, out tarId) || !int.TryParse(SourceId, out srcId))
+            {
+                return;
+            }
             if (tarId != myBusses[busInd].Clients[protInd].TargetId)
             {
-                myBusses[busInd].Clients[protInd].Init(int.Parse(SourceId), tarId, myBusses[busInd].Clients[protInd].Parameters);
+                myBusses[busInd].Clients[protInd].Init(srcId, tarId, myBusses[busInd].Clients[protInd].Parameters);
             }
         }
 
@@ -690,10 +707,14 @@ namespace SeldaNia
         {
             int protInd = SelProtocolIndex < 0 ? 0 : SelProtocolIndex;
             int busInd = SelectedBusIndex < 0 ? 0 : SelectedBusIndex;
-            int srcId = int.Parse(SourceId);
+            int srcId, tarId;
+            if (protInd >= myBusses[busInd].Clients.Count || !int.TryParse(SourceId, out srcId) || !int.TryParse(TargetId, out tarId))
+            {
+                return;
+            }
             if (srcId != myBusses[busInd].Clients[protInd].SourceId)
             {
-                myBusses[busInd].Clients[protInd].Init(srcId, int.Parse(TargetId), myBusses[busInd].Clients[protInd].Parameters);
+                myBusses[busInd].Clients[protInd].Init(srcId, tarId, myBusses[busInd].Clients[protInd].Parameters);
             }
         }
 
