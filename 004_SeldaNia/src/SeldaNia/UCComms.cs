@@ -100,20 +100,15 @@ namespace SeldaNia
 
         ~UCComms()
         {
-            Dispose();
+            Dispose(false);
         }
 
         /// <summary>
-        /// Every instance takes the next id from the shared counter in the constructor, and this
-        /// step hands one back. The counter is kept at zero or above.
+        /// Every instance takes the next id from the shared counter in the constructor. None is
+        /// handed back here, so a live panel's id is never given out again.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            lastId--;
-            if (lastId < 0)
-            {
-                lastId = 0;
-            }
             if (myBusses != null)
             {
                 myBusses.Clear();
