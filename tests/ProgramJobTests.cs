@@ -547,9 +547,16 @@ namespace SeldaNia.Tests
                 {
                     CheckedListBox list = (CheckedListBox)ProgramRun.Get(dialog, "cblDelete");
                     list.SetItemChecked(list.Items.IndexOf("Power Factor"), true);
+                    list.SetItemChecked(list.Items.IndexOf("Inverter IGBT"), true);
                     ((Button)ProgramRun.Get(dialog, "Delete")).PerformClick();
                 });
                 Assert.DoesNotContain((List<UCDashMonitor>)ProgramRun.Get(dash, "myMonitors"), m => m.DataName == "Power Factor");
+                // The deleted fault tile, once collected, leaves a new tile an index no live tile has.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                ProgramRun.Modal(() => ProgramRun.Call(dash, "OpenBuilder"), Build("Fault", OzParameterTypes.FAULT_SUPPLY_5V_UNDER, "5 V"));
+                List<UCDashFault> tiles = (List<UCDashFault>)ProgramRun.Get(dash, "myFaults");
+                Assert.Equal(tiles.Count, tiles.Select(f => f.UCIndex).Distinct().Count());
                 ProgramRun.Modal(() => ProgramRun.Call(dash, "OpenBuilder"), Build("Monitor", (OzParameterTypes)562, "PF"));
                 ProgramRun.Modal(() => ProgramRun.Call(dash, "OpenBuilder"), Build("Control", OzParameterTypes.CMD_CONTROLS_ON_OFF, "Power", "Stop~0, Start~1"));
                 Assert.Equal(new[] { "Stop~0", "Start~1" }, run.Control("Power").Parameter.Values);

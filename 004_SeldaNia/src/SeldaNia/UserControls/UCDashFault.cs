@@ -33,25 +33,12 @@ namespace SeldaNia.UserControls
 		{
 			myParam = param;
 			// Each tile takes the current counter value before it rises, so the first tile gets 0
-			// and the second gets 1.
+			// and the second gets 1. The counter only rises, so no live tile's value is reused.
 			myParam.DestinationId = lastId++;
 			lblFault.Text = myParam.Name;
 			this.Status = param.Status;
 		}
 		#endregion // Constructors
-
-		#region Destructors
-		~UCDashFault()
-		{
-			// This runs on the finalizer thread when the tile is collected, not when it is
-			// disposed.
-			lastId--;
-			// Clamped so the counter never drops below zero.
-			if( lastId < 0 ) {
-				lastId = 0;
-			}
-		}
-		#endregion // Destructors
 
 		#region Properties
 		public int PId { get { return this.myParam.PID; } }

@@ -133,7 +133,7 @@ namespace SeldaNia.UserControls
             // myParam must be set first, because every property below reads and writes through it.
             myParam = param;
             // Each instance takes the current counter value and advances it. UCIndex returns this
-            // number.
+            // number; the counter only rises, so no live monitor's number is reused.
             myParam.DestinationId = lastId++;
             this.lblTitle.Text = this.myParam.Name;
             this.DataValue = param.Value;
@@ -188,13 +188,6 @@ namespace SeldaNia.UserControls
             tempDD.Text = "Change Name...";
             tempDD.Click += new EventHandler(cxAdjName_Click);
             this.cxAdjust.Items.Add(tempDD);
-        }
-
-        ~UCDashMonitor()
-        {
-            // The counter is never left below zero.
-            if (--lastId < 0)
-                lastId = 0;
         }
 
 
