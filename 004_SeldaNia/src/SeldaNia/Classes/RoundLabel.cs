@@ -26,6 +26,8 @@ namespace SeldaNia.Classes
             GraphicsPath path = GetRoundRectPath(ref rectangle);
             LinearGradientBrush linearGrBrush = new LinearGradientBrush(rectangle, myBackColor, myBackColor, LinearGradientMode.Horizontal);
             e.Graphics.FillPath(linearGrBrush, path);
+            linearGrBrush.Dispose();
+            path.Dispose();
             // Only the local copy shrinks; nothing after this uses the rectangle.
             rectangle.Inflate(-10, 0);
             base.BackColor = Color.Transparent;
@@ -54,9 +56,10 @@ namespace SeldaNia.Classes
             path.AddPie(Width, Y, diameter, diameter, 270, 180);
 
             // The caller's rectangle is rewritten to the middle part, because it is passed by ref.
+            // It stays at least 1 wide, as the brush built from it needs a width.
             rect.X = (int)X;
             rect.Y = (int)Y;
-            rect.Width = (int)Width - 2;
+            rect.Width = System.Math.Max((int)Width - 2, 1);
 
             path.CloseFigure();
             return path;
