@@ -136,11 +136,11 @@ namespace SeldaNia.UserControls
             // number; the counter only rises, so no live monitor's number is reused.
             myParam.DestinationId = lastId++;
             this.lblTitle.Text = this.myParam.Name;
+            this.MaxValue = param.MaxValue;
             this.DataValue = param.Value;
             this.ShowProgress = param.ShowProgress;
-            this.MaxValue = param.MaxValue;
 
-            ContextMenuStrip tempCX = new ContextMenuStrip();
+            ContextMenuStrip tempCX = new ContextMenuStrip(this.components);
             // The items built below go into this new strip, which the right-click handler shows.
             cxAdjust = tempCX;
 
@@ -380,9 +380,9 @@ namespace SeldaNia.UserControls
                     this.DecimalPlaces = -1;
             }
 
-            // The getter returns the label text, not the raw reading, so this reapplies formatting
-            // to the text already shown. For example, "3.14" set to 4 places becomes "3.1400".
-            String temp = this.DataValue;
+            // The raw reading, not the label text, is formatted again, so places cut off before
+            // come back. For example, "3.14" set to 4 places becomes "3.1400".
+            String temp = this.myParam.Value;
             this.DataValue = temp;
         }
         private void cxAdjMax_Click(object sender, EventArgs e)
@@ -394,7 +394,7 @@ namespace SeldaNia.UserControls
             if (float.TryParse(entry, out max))
             {
                 this.MaxValue = max;
-                this.DataValue = this.DataValue;
+                this.DataValue = this.myParam.Value;
             }
         }
         private void cxAdjName_Click(object sender, EventArgs e)
