@@ -619,7 +619,7 @@ namespace SeldaNia
                 else
                 {
                     // Placeholder ids shown when the bus has no clients. Nothing is stored, and
-                    // the text handlers skip a bus with no client at the selected position.
+                    // the text handlers skip a missing bus or client.
                     this.txtTarId.Text = "0x01";
                     this.txtSource.Text = "0x00";
                 }
@@ -684,7 +684,7 @@ namespace SeldaNia
             int protInd = SelProtocolIndex < 0 ? 0 : SelProtocolIndex;
             int busInd = SelectedBusIndex < 0 ? 0 : SelectedBusIndex;
             int tarId, srcId;
-            if (protInd >= myBusses[busInd].Clients.Count || !int.TryParse(TargetId, out tarId) || !int.TryParse(SourceId, out srcId))
+            if (busInd >= myBusses.Count || protInd >= myBusses[busInd].Clients.Count || !int.TryParse(TargetId, out tarId) || !int.TryParse(SourceId, out srcId))
             {
                 return;
             }
@@ -703,7 +703,7 @@ namespace SeldaNia
             int protInd = SelProtocolIndex < 0 ? 0 : SelProtocolIndex;
             int busInd = SelectedBusIndex < 0 ? 0 : SelectedBusIndex;
             int srcId, tarId;
-            if (protInd >= myBusses[busInd].Clients.Count || !int.TryParse(SourceId, out srcId) || !int.TryParse(TargetId, out tarId))
+            if (busInd >= myBusses.Count || protInd >= myBusses[busInd].Clients.Count || !int.TryParse(SourceId, out srcId) || !int.TryParse(TargetId, out tarId))
             {
                 return;
             }
