@@ -572,6 +572,8 @@ namespace SeldaNia.Tests
                 ((TextBox)ProgramRun.Get(tab, "txtTarId")).Text = "0xG";
                 ((TextBox)ProgramRun.Get(tab, "txtSource")).Text = "-";
                 Assert.Equal(1, tab.GetProtocol(tab.SelectedBusIndex, tab.SelProtocolIndex).TargetId);
+                // Connect with that text is refused with a message.
+                Assert.NotEmpty(ProgramRun.Modal(() => ProgramRun.Click(tab, "bCon_Click")));
 
                 // Choosing a channel with fewer protocols than the one shown picks one it has.
                 string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job_two_busses.ses");

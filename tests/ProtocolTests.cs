@@ -231,7 +231,7 @@ namespace SeldaNia.Tests
             Assert.Equal(dcLink.PID, decoded.PID);
             Assert.Equal("700", decoded.Value);
 
-            msg = Process(ozCan, FromTarget(OzCanMessage.IdType.STATUS, 3, 50, 0, 2, 100));
+            msg = Process(ozCan, FromTarget(OzCanMessage.IdType.STATUS, 3, 50, 0, 1, 100));
             Assert.Equal("Locked", ((OzParamMonitor)msg.Parameters.Find(p => p.PID == pll.PID)).Value);
             msg = Process(ozCan, FromTarget(OzCanMessage.IdType.STATUS, 5, 1, 0, 0, 0, 0, 0, 0, 0));
             Assert.Equal(OzParamFaultStatus.FAULT, ((OzParamFault)msg.Parameters[0]).Status);

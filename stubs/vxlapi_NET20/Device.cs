@@ -224,7 +224,7 @@ namespace vxlapi_NET20
                 frames.Add(MakeFrame(p.Key, p.Value, TypeStatus, 1, Bytes(U16(400), U16(401), U16(399))));
                 frames.Add(MakeFrame(p.Key, p.Value, TypeStatus, 2, Bytes(U16(current), U16(current), U16(current))));
                 frames.Add(MakeFrame(p.Key, p.Value, TypeStatus, 3,
-                    Bytes(U16(50), new byte[] { (byte)((faults == 0 ? 2 : 0) | 1), PowerFactor() })));
+                    Bytes(U16(50), new byte[] { (byte)((faults == 0 ? 1 : 0) | 2), PowerFactor() })));
                 frames.Add(MakeFrame(p.Key, p.Value, TypeStatus, 4, new byte[] { faultCode, relays, (byte)state, mode }));
                 frames.Add(MakeFrame(p.Key, p.Value, TypeStatus, 5,
                     Bytes(I32(faults), I32(regs[PidWarningMask].Value))));

@@ -545,9 +545,11 @@ namespace SeldaNia
         {
             Errors err = new Errors();
 
-            // Both CAN ids must be entered before any bus or protocol objects are touched.
-            if (comms.SourceId.Length == 0 ||
-                comms.TargetId.Length == 0)
+            // Both CAN ids must be entered as numbers before any bus or protocol objects are
+            // touched.
+            int id;
+            if (!int.TryParse(comms.SourceId, out id) ||
+                !int.TryParse(comms.TargetId, out id))
             {
                 err = new OzErrorsLib.Errors(OzErrorsLib.OzErrors.NO_SID_OR_TID, null);
             }

@@ -2021,8 +2021,11 @@ namespace SeldaNia
                 
                 if(t.name == ((UCComms)sender).TargetName)
                 {
-                    // The destination Id is parsed as decimal text from the control's TargetId.
-                    t.dash.DestinationId = int.Parse(((UCComms)sender).TargetId);
+                    // The destination Id is parsed as decimal text from the control's TargetId;
+                    // text that is not a number was already refused by ConnectBus.
+                    int destId;
+                    if (int.TryParse(((UCComms)sender).TargetId, out destId))
+                        t.dash.DestinationId = destId;
                     t.config.DestinationId = t.dash.DestinationId;
                 }
 
@@ -2326,7 +2329,9 @@ namespace SeldaNia
                 // lists.
                 if (myTargets[i].name == myComForm.myTargets[i].TargetName)
                 {
-                    myTargets[i].dash.DestinationId = int.Parse(myComForm.myTargets[i].TargetId);
+                    int destId;
+                    if (int.TryParse(myComForm.myTargets[i].TargetId, out destId))
+                        myTargets[i].dash.DestinationId = destId;
                     myTargets[i].config.DestinationId = myTargets[i].dash.DestinationId;
                 }
                 myTargets[i].dash.SetButtonStates();
