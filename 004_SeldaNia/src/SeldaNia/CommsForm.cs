@@ -547,9 +547,9 @@ namespace SeldaNia
 
             // Both CAN ids must be entered as numbers before any bus or protocol objects are
             // touched.
-            int id;
-            if (!int.TryParse(comms.SourceId, out id) ||
-                !int.TryParse(comms.TargetId, out id))
+            int srcId, tarId;
+            if (!int.TryParse(comms.SourceId, out srcId) ||
+                !int.TryParse(comms.TargetId, out tarId))
             {
                 err = new OzErrorsLib.Errors(OzErrorsLib.OzErrors.NO_SID_OR_TID, null);
             }
@@ -570,8 +570,8 @@ namespace SeldaNia
 
                 // Define the CAN id filtering
                 err = prot.Init(
-                    int.Parse(comms.SourceId.Replace("0x", "")),
-                    int.Parse(comms.TargetId.Replace("0x", "")),
+                    srcId,
+                    tarId,
                     clsGlobal.g_MainForm.GetParametersForTarget(comms.TargetName)
                     );
 
