@@ -361,8 +361,11 @@ namespace SelsaLin
                 {
                     if (myCan != null)
                     {
-                        CanDriverMessage msg = (CanDriverMessage)mySendQ.Dequeue();
-                        myCan.Send(msg);
+                        // A message leaves the queue only once the driver has taken it; after
+                        // a driver error it is sent again on the next tick.
+                        CanDriverMessage msg = (CanDriverMessage)mySendQ.Peek();
+                        if (!Send(msg).ErrExists)
+                            mySendQ.Dequeue();
                     }
                 }
 
