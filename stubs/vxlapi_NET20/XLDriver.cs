@@ -1,5 +1,5 @@
 // Stand-in for Vector's XL .NET library (vxlapi_NET20): XLDriver and the XLClass types, with only
-// the members that 001_OzCanDriverLib/src/VectorCanDriver.cs calls. Written from those calls alone.
+// the members that OzCanDriverLib/src/VectorCanDriver.cs calls. Written from those calls alone.
 // Behind it sits a simulated CAN bus with one target device (see Device.cs). Status values and
 // version numbers here are this stand-in's own choices.
 using System;
