@@ -42,8 +42,7 @@ namespace SeldaNia.Tests
             List<OzCanChanDesc> devices = CanDriver.FindAllDevices(AppName);
 
             Assert.Equal(2, devices.Count);
-            Assert.All(devices, d => Assert.Equal(OzCanDeviceType.VECTOR_CAN, d.devType));
-            Assert.Equal(OzCanDeviceType.VECTOR, devices[0].devType);
+            Assert.All(devices, d => Assert.Equal(OzCanDeviceType.VECTOR, d.devType));
             Assert.NotEqual(devices[0].devName, devices[1].devName);
             Assert.DoesNotContain(devices, d => d.devType == OzCanDeviceType.SOFTING || d.devType == OzCanDeviceType.PEAK);
         }

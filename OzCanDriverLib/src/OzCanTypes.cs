@@ -18,15 +18,12 @@ namespace OzCanDriverLib
     }
 
     /// <summary>
-    /// Standard (11-bit) or extended (29-bit) identifier. The long names are the driver's spelling
-    /// of the same two values.
+    /// Standard (11-bit) or extended (29-bit) identifier.
     /// </summary>
     public enum OzCanIdFormat
     {
         STD = 0,
-        EXT = 1,
-        OZ_CAN_MSG_ID_FORMAT_STD = STD,
-        OZ_CAN_MSG_ID_FORMAT_EXT = EXT
+        EXT = 1
     }
 
     /// <summary>
@@ -50,17 +47,13 @@ namespace OzCanDriverLib
     }
 
     /// <summary>
-    /// The adapter family a channel belongs to; the _CAN names are the comms window's spelling of
-    /// the same values.
+    /// The adapter family a channel belongs to.
     /// </summary>
     public enum OzCanDeviceType
     {
         SOFTING,
         VECTOR,
-        PEAK,
-        SOFTING_CAN = SOFTING,
-        VECTOR_CAN = VECTOR,
-        PEAK_CAN = PEAK
+        PEAK
     }
 
     /// <summary>

@@ -187,11 +187,11 @@ namespace OzCanDriverLib
                                 // extended format.
                                 if ((myOzMsg.id & 0x80000000) == 0x80000000)
                                 {
-                                    myOzMsg.msgIdFormat = OzCanIdFormat.OZ_CAN_MSG_ID_FORMAT_EXT;
+                                    myOzMsg.msgIdFormat = OzCanIdFormat.EXT;
                                 }
                                 else
                                 {
-                                    myOzMsg.msgIdFormat = OzCanIdFormat.OZ_CAN_MSG_ID_FORMAT_STD;
+                                    myOzMsg.msgIdFormat = OzCanIdFormat.STD;
                                 }
                                 myOzMsg.id &= 0x7FFFFFFF;
                                 rcvQ.Enqueue(myOzMsg);
@@ -366,7 +366,7 @@ namespace OzCanDriverLib
             sendMsg.tagData.can_Msg.id = canMsg.id;
             // Extended ids are sent with bit 31 set, the same marking OnCanEvent decodes on
             // receive.
-            if (canMsg.msgIdFormat == OzCanIdFormat.OZ_CAN_MSG_ID_FORMAT_EXT)
+            if (canMsg.msgIdFormat == OzCanIdFormat.EXT)
             {
                 sendMsg.tagData.can_Msg.id |= 0x80000000;
             }

@@ -334,15 +334,15 @@ namespace SeldaNia
                 // Adapters of any other device type are ignored and are not offered as busses.
                 switch (devs[i].devType)
                 {
-                    case OzCanDriverLib.OzCanDeviceType.VECTOR_CAN:
+                    case OzCanDriverLib.OzCanDeviceType.VECTOR:
                         rec_bus.type = OzCommTypes.VECTOR_CAN;
                         myBusses.Add(rec_bus);
                         break;
-                    case OzCanDriverLib.OzCanDeviceType.SOFTING_CAN:
+                    case OzCanDriverLib.OzCanDeviceType.SOFTING:
                         rec_bus.type = OzCommTypes.SOFTING_CAN;
                         myBusses.Add(rec_bus);
                         break;
-                    case OzCanDriverLib.OzCanDeviceType.PEAK_CAN:
+                    case OzCanDriverLib.OzCanDeviceType.PEAK:
                         rec_bus.type = OzCommTypes.PEAK_CAN;
                         myBusses.Add(rec_bus);
                         break;
