@@ -235,12 +235,12 @@ namespace OzCanDriverLib
             // stops its receive thread.
             if (isChanInit) Close();
 
-            UInt32 hwChannel = 1; // Hardware channel is always defaul
+            UInt32 busType = 1; // the CAN bus type
 
-            UInt32 appChannel = 0; // always start with channel 0
+            UInt32 activateFlags = 0; // no activation flags
 
-            XLClass.XLstatus result = myDriver.XL_GetApplConfig(myAppName, 0,  ref hwType, ref hwIndex, ref chnIndex, hwChannel);
-            XLClass.XLstatus result2 = myDriver.XL_GetApplConfig(myAppName, 1, ref hwType, ref hwIndex, ref chnIndex, hwChannel);
+            XLClass.XLstatus result = myDriver.XL_GetApplConfig(myAppName, 0,  ref hwType, ref hwIndex, ref chnIndex, busType);
+            XLClass.XLstatus result2 = myDriver.XL_GetApplConfig(myAppName, 1, ref hwType, ref hwIndex, ref chnIndex, busType);
             // When the application config for channel 0 or 1 is missing, a config is registered
             // for channel 1 before the lookup below.
             if (result != XLClass.XLstatus.XL_SUCCESS || result2 != XLClass.XLstatus.XL_SUCCESS)
@@ -266,18 +266,18 @@ namespace OzCanDriverLib
             try
                     {
                 result = myDriver.XL_GetApplConfig(myAppName, myChnIndex, ref hwType, ref hwIndex,
-                        ref chnIndex, hwChannel);
+                        ref chnIndex, busType);
                         UInt64 cmask = myDriver.XL_GetChannelMask ((int)hwType, (int)hwIndex, (int)chnIndex);
 
                         ulong permissionMask = cmask;
                         // open port
                         result = myDriver.XL_OpenPort( ref myPort, myAppName, cmask, ref permissionMask,
-                                           1, hwChannel);
+                                           1, busType);
                         if (result != XLClass.XLstatus.XL_SUCCESS) throw new Exception("VectorCan: XL_OpenPort " + result);
 
                         result = myDriver.XL_CanRequestChipState(myPort, cmask);
                         // activate channel
-                        result = myDriver.XL_ActivateChannel(myPort, cmask, hwChannel, appChannel);
+                        result = myDriver.XL_ActivateChannel(myPort, cmask, busType, activateFlags);
                         if (result != XLClass.XLstatus.XL_SUCCESS) throw new Exception("VectorCan: XL_ActivateChannel " + result);
 
                         result = myDriver.XL_SetNotification(myPort, ref myEvent, 1);
