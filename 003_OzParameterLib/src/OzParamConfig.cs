@@ -129,11 +129,11 @@ namespace OzParameterLib
                 }
                 else if (DataType == OzDataTypes.S32)
                 {
-                    intValue = (int)(value);
+                    intValue = value;
                 }
                 else
                 {
-                    intValue = (int)(value);
+                    intValue = value;
                 }
 
                 myNewValue = GetFloatValue(intValue);
@@ -162,11 +162,11 @@ namespace OzParameterLib
                 }
                 else if (DataType == OzDataTypes.S32)
                 {
-                    intValue = (int)(value);
+                    intValue = value;
                 }
                 else
                 {
-                    intValue = (int)(value);
+                    intValue = value;
                 }
 
                 myRealValue = GetFloatValue(intValue);
