@@ -462,21 +462,21 @@ namespace SelsaLin
         {
             ulong msgData = 0;
 
-            // Type codes are matched as raw numbers. 0x503/0x403 give PID in bits 0-15 and
-            // password from bit 16. 0x501/0x401 give PID, new value from bit 16 and password from
-            // bit 48. 0x505 gives the password alone.
-            if (((uint)pDef.type == 0x503) || ((uint)pDef.type == 0x403))
+            // CFG_RD/MEM_RD give PID in bits 0-15 and password from bit 16. CFG_WR/MEM_WR give
+            // PID, new value from bit 16 and password from bit 48. CFG_RESET gives the password
+            // alone.
+            if ((pDef.type == OzParameterTypes.CFG_RD) || (pDef.type == OzParameterTypes.MEM_RD))
             {
                 msgData = (ulong)cfg.PID;
                 msgData |= (ulong)cfg.Password << 16;
             }
-            else if (((uint)pDef.type == 0x501) || ((uint)pDef.type == 0x401))
+            else if ((pDef.type == OzParameterTypes.CFG_WR) || (pDef.type == OzParameterTypes.MEM_WR))
             {
                 msgData = (ulong)cfg.PID;
                 msgData |= (ulong)cfg.NewValue_Int << 16;
                 msgData |= ((ulong)cfg.Password << 48);
             }
-            else if ((uint)pDef.type == 0x505)
+            else if (pDef.type == OzParameterTypes.CFG_RESET)
             {
                 msgData = (ulong)cfg.Password;
             }

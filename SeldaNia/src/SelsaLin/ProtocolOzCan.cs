@@ -130,7 +130,7 @@ namespace SelsaLin
             CanDriverMessage busMsg = (CanDriverMessage)msg.ProtocolMessage;
             OzCanMessage.IdHeader idHdr = OzCanMessage.DecodeId(busMsg.id);
 
-            msg.ProtocolId = (int)this.Id;
+            msg.ProtocolId = this.Id;
 
             foreach (OzCanMessage protoMsg in myMessages)
             {
@@ -280,7 +280,7 @@ namespace SelsaLin
             CanDriverMessage retVal= new CanDriverMessage();
             retVal.data = new byte[8];
 
-            if (msg.ProtocolId != (int)this.Id)
+            if (msg.ProtocolId != this.Id)
             {
                 err = new Errors(OzErrors.PROTOCOL_CLASS_NOT_DEFINED);
                 return err;

@@ -361,7 +361,7 @@ namespace SelsaLin
                 if (parm.Type == OzParameterTypes.STATE)
                 {
                     OzParamMonitor monitor = (OzParamMonitor)parm;
-                    monitor.Value = ((SystemState)state).ToDescription();
+                    monitor.Value = state.ToDescription();
                     msg.Parameters.Add(monitor);
                     count++;
                 }
@@ -1043,11 +1043,11 @@ namespace SelsaLin
             // any case. Id 3 is a write response (also the answer to reset and reload), for the
             // config window only. Any other id leaves the Type that the OzParamConfig constructor
             // assigned.
-            if (header.msgId == 0x02)
+            if (header.msgId == (uint)OzCanMessage.ConfigMessageIds.READ_RESPONSE)
             {
                 parm.Type = OzParameterTypes.MEM_RD_RESP;
             }
-            else if (header.msgId == 0x03)
+            else if (header.msgId == (uint)OzCanMessage.ConfigMessageIds.WRITE_RESPONSE)
             {
                 parm.Type = OzParameterTypes.CFG_WR_RESP;
             }
@@ -1166,16 +1166,16 @@ namespace SelsaLin
             // password low and high byte. Only the low 16 bits of each are sent.
             if (parm.Type == OzParameterTypes.CFG_RD)
             {
-                header.msgId = 0;
+                header.msgId = (uint)OzCanMessage.ConfigMessageIds.READ;
                 rawMsg.length = 4;
                 rawMsg.data[0] = (byte)(parm.PID & 0xFF);
                 rawMsg.data[1] = (byte)(parm.PID >> 8);
                 rawMsg.data[2] = (byte)(parm.Password & 0xFF);
                 rawMsg.data[3] = (byte)(parm.Password >> 8);
             }
-            else if ((int)parm.Type == 0x501)
+            else if (parm.Type == OzParameterTypes.CFG_WR)
             {
-                header.msgId   = 1;
+                header.msgId   = (uint)OzCanMessage.ConfigMessageIds.WRITE;
                 rawMsg.length  = 8;
                 rawMsg.data[0] = (byte)(parm.PID & 0xFF);
                 rawMsg.data[1] = (byte)(parm.PID >> 8);
@@ -1189,7 +1189,7 @@ namespace SelsaLin
             else if (parm.Type == OzParameterTypes.CFG_RESET)
             {
                 // Save sends only the 16-bit password, low byte first.
-                header.msgId = 4;
+                header.msgId = (uint)OzCanMessage.ConfigMessageIds.RESET;
                 rawMsg.length = 2;
                 rawMsg.data[0] = (byte)(parm.Password & 0xFF);
                 rawMsg.data[1] = (byte)(parm.Password >> 8);
@@ -1197,7 +1197,7 @@ namespace SelsaLin
             else if (parm.Type == OzParameterTypes.CFG_RELOAD)
             {
                 // Reload carries no data bytes and only the message id selects the action.
-                header.msgId = 5;
+                header.msgId = (uint)OzCanMessage.ConfigMessageIds.RELOAD;
                 rawMsg.length = 0;
             }
             else
@@ -1239,16 +1239,16 @@ namespace SelsaLin
             header.priority = OzCanMessage.IdPriority.NORMAL;
             if (parm.Type == OzParameterTypes.MEM_RD)
             {
-                header.msgId = 0;
+                header.msgId = (uint)OzCanMessage.MemMapMessageIds.READ;
                 rawMsg.length = 4;
                 rawMsg.data[0] = (byte)(parm.PID & 0xFF);
                 rawMsg.data[1] = (byte)(parm.PID >> 8);
                 rawMsg.data[2] = (byte)(parm.Password & 0xFF);
                 rawMsg.data[3] = (byte)(parm.Password >> 8);
             }
-            else if ((int)parm.Type == 0x501)
+            else if (parm.Type == OzParameterTypes.CFG_WR)
             {
-                header.msgId = 1;
+                header.msgId = (uint)OzCanMessage.MemMapMessageIds.WRITE;
                 rawMsg.length = 8;
                 rawMsg.data[0] = (byte)(parm.PID & 0xFF);
                 rawMsg.data[1] = (byte)(parm.PID >> 8);
@@ -1287,7 +1287,7 @@ namespace SelsaLin
                 // unchanged.
                 msg.data[0] = (byte)parm.SelectedIndex;
             }
-            else if ((int)parm.Type == 0x306)
+            else if (parm.Type == OzParameterTypes.CMD_SET_MODE)
             {
                 msg.id = (uint)CmdMessageIds.MODE;
                 msg.length = 1;
