@@ -294,15 +294,15 @@ namespace SeldaNia
             // positions match array positions, which SelProductType relies on.
             set
             {
-                OzProductIds[] busTypes = value as OzProductIds[];
-                if (busTypes.Length > 0)
+                OzProductIds[] prodTypes = value;
+                if (prodTypes.Length > 0)
                 {
                     this.cbProdId.Items.Clear();
-                    foreach (OzProductIds type in busTypes)
+                    foreach (OzProductIds type in prodTypes)
                     {
                         this.cbProdId.Items.Add(type.Description);
                     }
-                    myProducts = value as OzProductIds[];
+                    myProducts = value;
                 }
             }
         }
@@ -352,38 +352,38 @@ namespace SeldaNia
         {
             get
             {
-                int ind1 = cbProtocol.SelectedIndex;
-                if (ind1 < 0)
+                int ind = cbProtocol.SelectedIndex;
+                if (ind < 0)
                 {
-                    ind1 = 0;
+                    ind = 0;
 
                 }
-                if (ind1 >= cbProtocol.Items.Count)
+                if (ind >= cbProtocol.Items.Count)
                 {
-                    ind1 = cbProtocol.Items.Count - 1;
+                    ind = cbProtocol.Items.Count - 1;
                 }
-                return ind1;
+                return ind;
 
             }
             // Indexes above the range are clamped to the last protocol, and negative ones are
             // ignored. After the selection the ids of that client are shown in hex.
             set
             {
-                int ind2 = value;
-                if (ind2 >= cbProtocol.Items.Count)
+                int ind = value;
+                if (ind >= cbProtocol.Items.Count)
                 {
-                    ind2 = cbProtocol.Items.Count - 1;
+                    ind = cbProtocol.Items.Count - 1;
                 }
-                if (ind2 >= 0)
+                if (ind >= 0)
                 {
-                    this.cbProtocol.SelectedIndex = ind2;
-                    int ind1 = SelectedBusIndex;
-                    int ind3 = cbProtocol.SelectedIndex;
+                    this.cbProtocol.SelectedIndex = ind;
+                    int busInd = SelectedBusIndex;
+                    int protInd = cbProtocol.SelectedIndex;
 
-                    if (ind1 >= 0 && ind3 >= 0)
+                    if (busInd >= 0 && protInd >= 0)
                     {
-                        this.txtTarId.Text = "0x" + myBusses[ind1].Clients[ind3].TargetId.ToString("X");
-                        this.txtSource.Text = "0x" + myBusses[ind1].Clients[ind3].SourceId.ToString("X");
+                        this.txtTarId.Text = "0x" + myBusses[busInd].Clients[protInd].TargetId.ToString("X");
+                        this.txtSource.Text = "0x" + myBusses[busInd].Clients[protInd].SourceId.ToString("X");
                     }
                 }
             }
@@ -510,7 +510,7 @@ namespace SeldaNia
             {
                 foreach (OzCanBitRate br in System.Enum.GetValues(typeof(OzCanBitRate)))
                 {
-                    this.cbBaud.Items.Add(EnumExtensions.EnumExtensions.ToDescription(br));
+                    this.cbBaud.Items.Add(br.ToDescription());
                 }
             }
             else
