@@ -464,7 +464,7 @@ namespace SeldaNia
             }
 
             // Ask the user for a target to delete
-            int selected = (int)InputBox.Show("Delete Target", "Choose Target:", targetNames);
+            int selected = InputBox.Show("Delete Target", "Choose Target:", targetNames);
             // -1 means the input box was cancelled. Any other value is used as an index into both
             // the tab pages and myTargets, which must stay in the same order.
             if (selected != -1)

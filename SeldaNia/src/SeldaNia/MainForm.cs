@@ -2260,13 +2260,13 @@ namespace SeldaNia
                 // Types in [0x500, 0x600) go to the config window only. Types in [0x400, 0x500)
                 // also go to config when it knows the PID. Everything outside [0x500, 0x600) goes
                 // to the dashboard.
-                if ((int)prm.Type >= 0x500 && (int)prm.Type < 0x600)
+                if (prm.Type >= OzParameterTypes.CFG && prm.Type < OzParameterTypes.VER)
                 {
                     myTargets[i].config.UpdateValue(prm);
                 }
                 else
                 {
-                    if ((int)prm.Type >= 0x400 && (int)prm.Type < 0x500 && myTargets[i].config.IsValidPID(prm))
+                    if (prm.Type >= OzParameterTypes.MEM && prm.Type < OzParameterTypes.CFG && myTargets[i].config.IsValidPID(prm))
                     {//Configuration can have monitors... 
                         myTargets[i].config.UpdateValue(prm);
                     }
