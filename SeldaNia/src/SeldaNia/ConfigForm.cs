@@ -126,7 +126,6 @@ namespace SeldaNia
         }
         private void ConfigForm_Resize(object sender, EventArgs e)
         {
-            int tmpWidth = this.Width;                
             pnlSort.Location = new Point((pnData.Width + pnData.Left + 3), pnlSort.Top);
             pnlSort.Width = (this.Width - 18 - pnlSort.Left);
             txtHideFilter.Width = gbSort.Width - 12 - txtHideFilter.Left;
@@ -729,8 +728,7 @@ namespace SeldaNia
             // -1 means the value was never read, and the target cell shows "---".
             cfgElement.IsUpdated = -1;
             myConfig.Add(cfgElement);
-            Object[] tmp = cfgElement.ToArray();
-            dgvConfig.Rows.Add(tmp);            
+            dgvConfig.Rows.Add(cfgElement.ToArray());            
             cbList.Items.Add(cfgElement.Name);            
             // New elements always start visible and checked.
             SetItemState(myConfig.Count - 1, true);
@@ -1065,8 +1063,7 @@ namespace SeldaNia
                                         if (!o.ShowHex)
                                         {
                                             String newVal;
-                                            float u = o.NewValue;
-                                            newVal = u.ToString();
+                                            newVal = o.NewValue.ToString();
                                             // Keeps at most five digits after the decimal point.
                                             // For example, "1.2345678" is shown as "1.23456".
                                             // Values in exponent form are left whole, because
@@ -1439,14 +1436,12 @@ namespace SeldaNia
                 return 0;
             }
 
-            uint myPw = 0;
-            object tmp;
 			String pwText = txtPw.Text;
 			char tchar;
-			String pwTextodd = pwText.ToUpper();
-			for (int stidx = 0; stidx < pwTextodd.Length; stidx ++)
+			String pwTextUpper = pwText.ToUpper();
+			for (int stidx = 0; stidx < pwTextUpper.Length; stidx ++)
 			{
-				tchar = pwTextodd[stidx];
+				tchar = pwTextUpper[stidx];
 				// Any character that is not a hex digit is replaced by '0' rather than rejected.
 				// For example, "1G2Z" becomes "1020", which is 0x1020 = 4128. txtPw.MaxLength is
 				// 4, so typed input stays within 0xFFFF.
@@ -1475,9 +1470,7 @@ namespace SeldaNia
 			txtPw.Text = pwText;
 			// The "0x" prefix makes HexStringToObject parse the text as hex instead of decimal.
 			pwText = "0x" + pwText ;
-            tmp = HexStringToObject(pwText);
-            myPw = uint.Parse(tmp.ToString());
-            return myPw;
+            return uint.Parse(HexStringToObject(pwText).ToString());
         }
         private String DecToHexString(int val)
         {
