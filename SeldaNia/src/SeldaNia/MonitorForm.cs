@@ -159,7 +159,7 @@ namespace SeldaNia
         }
         #endregion EventHandlres
 
-        public string[] GetSessionConfigj()
+        public string[] GetSessionConfig()
         {
             return null;
 

@@ -140,9 +140,8 @@ namespace SeldaNia.UserControls
             this.DataValue = param.Value;
             this.ShowProgress = param.ShowProgress;
 
-            ContextMenuStrip tempCX = new ContextMenuStrip(this.components);
             // The items built below go into this new strip, which the right-click handler shows.
-            cxAdjust = tempCX;
+            cxAdjust = new ContextMenuStrip(this.components);
 
             ToolStripMenuItem tempDD = new ToolStripMenuItem();
             tempDD.Text = "Decimal Places";
@@ -382,8 +381,7 @@ namespace SeldaNia.UserControls
 
             // The raw reading, not the label text, is formatted again, so places cut off before
             // come back. For example, "3.14" set to 4 places becomes "3.1400".
-            String temp = this.myParam.Value;
-            this.DataValue = temp;
+            this.DataValue = this.myParam.Value;
         }
         private void cxAdjMax_Click(object sender, EventArgs e)
         {
