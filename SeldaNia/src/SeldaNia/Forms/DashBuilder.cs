@@ -88,7 +88,7 @@ namespace SeldaNia.Forms
                 foreach (OzParameterTypes pt in myParmTypes)
                 {
                     // Fault kinds are those with bit 256 set, whatever the other bits.
-                    if (((int)pt & 256) == 256)
+                    if ((pt & OzParameterTypes.FAULT) == OzParameterTypes.FAULT)
                     {
                         cbParm.Items.Add(pt.ToDescription());
                     }
@@ -106,9 +106,9 @@ namespace SeldaNia.Forms
                 {
                     // Monitor kinds are those below 256 or with bit 512 set, so a kind with both
                     // 256 and 512 set (768) shows under Monitor as well as Control.
-                    if (((int)pt < 256 ||
-                        (((int)pt & 512) == 512) ||
-                        (((int)pt & 1536) == 1536)))
+                    if ((pt < OzParameterTypes.FAULT ||
+                        ((pt & OzParameterTypes.MEAS) == OzParameterTypes.MEAS) ||
+                        ((pt & OzParameterTypes.VER) == OzParameterTypes.VER)))
                     {
                         cbParm.Items.Add(pt.ToDescription());
                     }
@@ -130,7 +130,7 @@ namespace SeldaNia.Forms
                 foreach (OzParameterTypes pt in myParmTypes)
                 {
                     // Control kinds need both bits 256 and 512 set.
-                    if (((int)pt & 768) == 768)
+                    if ((pt & OzParameterTypes.CMD) == OzParameterTypes.CMD)
                     {
                         cbParm.Items.Add(pt.ToDescription());
                     }

@@ -835,7 +835,7 @@ namespace SeldaNia.Forms
         private void bVers_Click(object sender, EventArgs e)
         {
             string prodString = null;  //String representation of the product type
-            string susbserialString = null;  //Target specific serial number
+            string serialString = null;  //Target specific serial number
             string hwString = null;          //hw revision
             string dspString = null;          //combination of major/minor dsp revs
             string dspMajor = null;
@@ -861,7 +861,7 @@ namespace SeldaNia.Forms
                         break;
 
                     case VersionTypes.SERIAL_NUMBER:
-                        susbserialString = version.value;
+                        serialString = version.value;
                         break;
 
                     case VersionTypes.DSP_MAJOR:
@@ -929,7 +929,7 @@ namespace SeldaNia.Forms
                 nvString = nvMinor;
             }
 
-            VersionForm.Show(TargetName, prodString, susbserialString, dspString, fpgaString,nvString, hwString);
+            VersionForm.Show(TargetName, prodString, serialString, dspString, fpgaString,nvString, hwString);
         }
         public void GetVersionInfo()
         {
