@@ -168,7 +168,7 @@ namespace SeldaNia.Tests
 
             OzParamConfig written = (OzParamConfig)Process(afe, FromTarget(OzCanMessage.IdType.CONFIG, 3, 0x03, 0x03, 0, 0, 0, 0, 0)).Parameters[0];
             Assert.Equal(OzParameterTypes.CFG_WR_RESP, written.Type);
-            Assert.Equal(OzConfigStatus.OK, written.Status);
+            Assert.Equal(OzConfigStatus.SUCCESS, written.Status);
         }
 
         [Fact]

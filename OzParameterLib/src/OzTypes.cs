@@ -42,10 +42,7 @@ namespace OzParameterLib
         [EnumExtensions.EnumDescription("FAIL - incorrect data CRC")]
         BAD_CRC,
         [EnumExtensions.EnumDescription("FAIL - invalid password")]
-        BAD_PW,
-
-        // The config window's name for SUCCESS.
-        OK = SUCCESS
+        BAD_PW
     }
 
     public enum OzDataTypes

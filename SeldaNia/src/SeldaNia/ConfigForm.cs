@@ -1038,13 +1038,13 @@ namespace SeldaNia
                             }
                             // On a failed status only the status is stored, and IsUpdated stays
                             // unchanged. IsUpdated becomes 1 only after an OK reply.
-                            if (func.Status != OzConfigStatus.OK)
+                            if (func.Status != OzConfigStatus.SUCCESS)
                             {
                                 o.Status = func.Status;
                             }
                             else
                             {
-                                o.Status = OzConfigStatus.OK;
+                                o.Status = OzConfigStatus.SUCCESS;
                                 o.TargetValue_Int = func.TargetValue_Int;
                                 o.IsUpdated = 1;
                             }
@@ -1058,7 +1058,7 @@ namespace SeldaNia
                                 }                                
                                 if (o.PID.ToString() == oid)
                                 {                                    
-                                    if (o.Status == OzConfigStatus.OK)
+                                    if (o.Status == OzConfigStatus.SUCCESS)
                                     {
                                         if (!o.ShowHex)
                                         {
@@ -1153,7 +1153,7 @@ namespace SeldaNia
                 }
                 else if ((pid == CFG_PW_ADDR) || (pid == CFG_RESET_ADDR) || (pid == CFG_RELOAD_ADDR))
                 {
-                     if (func.Status != OzConfigStatus.OK)
+                     if (func.Status != OzConfigStatus.SUCCESS)
                     {
                         // The message box is chosen by register address, like the branch above.
                         if (pid == CFG_PW_ADDR)
